@@ -1,0 +1,7 @@
+public class LoadingScreen : UIScreen
+{
+    public override void Show()
+    {
+        base.Show();
+    }
+}

@@ -1,0 +1,2 @@
+public class SwitchInputManager : PersistentSingleton<SwitchInputManager> {
+}

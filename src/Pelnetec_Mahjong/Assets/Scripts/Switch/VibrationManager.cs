@@ -1,0 +1,14 @@
+public class VibrationData
+{}
+
+public class VibrationDevices
+{}
+
+public class VibrationJob
+{}
+
+public class VibrationManager : PersistentSingleton<VibrationManager>
+{}
+
+public class VibrationUpdateThread
+{}

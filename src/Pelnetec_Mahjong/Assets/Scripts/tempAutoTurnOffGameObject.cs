@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class tempAutoTurnOffGameObject : MonoBehaviour {
+	void Awake () {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "GameData/Game Settings", fileName = "GameSettings")]
+public class GameSettings : ScriptableObject
+{
+    public bool IsDemo;
+    public bool SimulateNoConnection;
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class BackgroundCamera : MonoBehaviour {
+    public Camera MainCamera;
+
+    private Camera BGCamera;
+    private float  startZ;
+    private float  startSizeMain;
+
+    private Vector3 lastMousePosition;
+
+    private void Start() {
+        BGCamera = GetComponent<Camera>();
+        startZ = BGCamera.transform.position.z;
+    }
+
+    private void Update() {
+        var newPos = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, transform.position.z);
+        transform.position = newPos;
+
+        BGCamera.orthographicSize = startZ - ((startSizeMain - MainCamera.orthographicSize) / 20.0f);
+    }
+}

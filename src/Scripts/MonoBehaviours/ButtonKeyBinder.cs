@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ButtonKeyBinder : MonoBehaviour 
+{
+	[SerializeField]
+	public SwitchButton Button;
+
+	private Button button;
+
+	void Awake()
+	{
+		button = GetComponent<Button>();
+	}
+
+	public void Update()
+	{
+		bool trigger = CheckSwitchTrigger() || CheckPCTrigger();
+
+		if (trigger)
+		{
+			Trigger();
+		}
+	}
+
+
+	private bool CheckSwitchTrigger()
+	{
+		return false;
+	}
+
+	private bool CheckPCTrigger()
+	{
+		switch(Button)
+		{
+		case SwitchButton.B:
+			return Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Backspace);
+		case SwitchButton.Y:
+		case SwitchButton.X:
+		case SwitchButton.A:
+		case SwitchButton.Any:
+			return Input.GetKeyDown(KeyCode.KeypadEnter);
+		default:
+			return false;
+		}
+	}
+
+	private void Trigger()
+	{
+		if(button.IsActive() && button.IsInteractable())
+		{
+			button.onClick.Invoke();
+		}
+	}
+}
