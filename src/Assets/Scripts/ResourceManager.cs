@@ -412,7 +412,7 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
         return finishedCount == categoryStacks.Count;
     }
 
-    public List<StackData> GetStacksByCategory(int categoryIndex) {
+    public List<StackData> GetStacksByCategory(int categoryIndex = -1) {
         return StacksByCategory[categoryIndex];
     }
 

@@ -45,6 +45,7 @@ public class SceneLoader : MonoBehaviour
 
                 unloadLoadingSceneOperation = SceneManager.UnloadSceneAsync(0);
                 unloadLoadingSceneOperation.allowSceneActivation = true;
+                GameManager.Instance.ShowUI();
             }
         }
 

@@ -67,7 +67,7 @@ public class Paralax : MonoBehaviour
 
 	private void UpdateParallax()
 	{
-		if (GameManager.Instance.CurrentGameState == GameState.Menu)
+		if (GameManager.Instance.CurrentGameState == GameManager.GameState.MENU)
 		{
 			return;
 		}

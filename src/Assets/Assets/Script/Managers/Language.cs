@@ -1,0 +1,9 @@
+public enum Language
+{
+    English,
+    French,
+    German,
+    Spanish,
+    Italian,
+    Polish
+}

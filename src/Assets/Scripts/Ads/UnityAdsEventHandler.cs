@@ -1,0 +1,3 @@
+using UnityEngine.Advertisements;
+
+public delegate void UnityAdsEventHandler(ShowResult result, AdType adType, PlacementState placementState);

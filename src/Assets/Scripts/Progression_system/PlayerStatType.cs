@@ -1,0 +1,20 @@
+public enum PlayerStatType
+{
+    Experience,
+    TotalTimesPlayed,
+    TotalSolvedStacks,
+    SolvedUniqueStacks,
+    CategoriesFinished,
+    BestOverallTime,
+    PairsRemoved,
+    UndoCount,
+    ReshuffleCount,
+    ShowHintCount,
+    NoMoreMovesCount,
+    SolvedWithoutHints,
+    SolvedWithoutReshuffle,
+    SolvedWithoutUndo,
+    DailyChallengesCompleted,
+    DailyChallengesInARow,
+    DailyChallengesBestStreak
+}

@@ -1,0 +1,8 @@
+public enum RewardType
+{
+    SolveStack,
+    FirstSolve,
+    Achievement,
+    Challenge,
+    NoHintsUsed
+}

@@ -1,0 +1,7 @@
+public enum PopupType
+{
+    Undo,
+    CannotUndo,
+    Shuffle,
+    Hint
+}

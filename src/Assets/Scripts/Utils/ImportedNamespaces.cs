@@ -1,0 +1,7 @@
+namespace DalraTorCore.SaveLoadSystem { }
+
+namespace DesignPattern { }
+
+namespace Support.UI { }
+
+namespace Support.Sound { }

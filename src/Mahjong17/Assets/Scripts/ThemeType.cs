@@ -1,0 +1,7 @@
+public enum ThemeType
+{
+    Tile,
+    UI,
+    BG,
+    Music
+}

@@ -1,0 +1,8 @@
+public enum SwitchButton
+{
+    A,
+    B,
+    X,
+    Y,
+    Any
+}

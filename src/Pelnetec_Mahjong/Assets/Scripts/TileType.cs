@@ -1,0 +1,10 @@
+public enum TileType
+{
+    CHARACTER,
+    BAMBOO,
+    CIRCLE,
+    WIND,
+    DRAGON,
+    SEASON,
+    FLOWER
+}

@@ -1,0 +1,5 @@
+public enum MusicType
+{
+    MainMenu,
+    InGame
+}

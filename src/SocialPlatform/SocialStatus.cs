@@ -1,0 +1,5 @@
+public enum SocialStatus
+{
+    LoggedOut,
+    LoggedIn
+}
