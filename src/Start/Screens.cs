@@ -114,7 +114,7 @@ public static class Screens
         B.Button(firstRun.transform, "GotIt", "labelGotIt", hud.CloseFirstRun);
         GameObject noMoves = B.Ui("NoMoreMoves", t, 800f, 300f);
         noMoves.AddComponent<CanvasGroup>();
-        B.Text(noMoves.transform, "NoMoreMovesLabel", "labelNoMoreMoves");
+        B.Animated(B.Text(noMoves.transform, "NoMoreMovesLabel", "labelNoMoreMoves").gameObject);
         B.Animated(B.Button(noMoves.transform, "ShuffleNow", "labelShuffle", hud.OnButton_Shuffle).gameObject);
         B.Set(hud, "noMoreMovesObject", noMoves.AddComponent<MS.UIDelayedActivator>());
 
@@ -295,7 +295,7 @@ public static class Screens
             "levelUpContent", levelContent, "achievementContent", achievementContent, "categoryContent", B.Ui("Category", t), "dailyContent", B.Ui("Daily", t),
             "levelUpInfoString", "{locsheet:levelUpInfo}", "achievementInfoString", "{locsheet:levelUpAchievement}",
             "categoryInfoString", "{locsheet:levelUpCategory}", "dailyInfoString", "{locsheet:levelUpDaily}",
-            "startSelection", B.Button(t, "Ok", "labelOk", levelUp.Hide));
+            "startSelection", B.Button(t, "Dismiss", "labelOk", levelUp.Hide));
 
         VictoryScreen victory = Screen<VictoryScreen>("VictoryScreen");
         t = victory.transform;

@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static string persistentPath = DefaultPersistentPath();
 
         internal static string DefaultPersistentPath() =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Mahjong");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "Mahjong");
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;

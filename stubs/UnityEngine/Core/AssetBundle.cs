@@ -66,8 +66,14 @@ namespace UnityEngine
         {
             if (type == typeof(Sprite)) return Sprite.Blank(name);
             if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(64, 64) { name = name };
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                var so = ScriptableObject.CreateInstance(type);
+                so.name = name;
+                return so;
+            }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null
-                && !typeof(Component).IsAssignableFrom(type))
+                && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
             {
                 var o = (Object)Activator.CreateInstance(type);
                 o.name = name;

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050 // Type.IsSerializable: Unity's own rule is the [Serializable] mark.
+
 namespace UnityEngine.Host
 {
     internal static class Serialization

@@ -268,6 +268,9 @@ namespace UnityEngine.Host
         public static GameObject Find(string path, Func<GameObject, bool> wanted, TextWriter output)
         {
             List<GameObject> found = new List<GameObject>();
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+                path = path.Substring(0, hash);
             string[] parts = path.Split('/');
             foreach (GameObject go in Engine.AllObjects)
             {
@@ -283,6 +286,14 @@ namespace UnityEngine.Host
                 if (i < 0)
                     found.Add(go);
             }
+            // Copies share their name ("Category(Clone)"): a button may also be named by its label, as `screen` prints it.
+            if (found.Count == 0)
+                foreach (GameObject go in Engine.AllObjects)
+                    if (go != null && go.activeInHierarchy && (go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null)
+                        && string.Equals(LabelOf(go), path, StringComparison.OrdinalIgnoreCase))
+                        found.Add(go);
+            if (nth > 0)
+                found = nth <= found.Count ? new List<GameObject> { found[nth - 1] } : new List<GameObject>();
             if (found.Count > 1 && wanted != null && found.Exists(g => wanted(g)))
                 found = found.FindAll(g => wanted(g));
             if (found.Count > 1)
@@ -338,7 +349,8 @@ namespace UnityEngine.Host
         private static void Describe(Transform t, int indent, StringBuilder sb, HashSet<Text> labels)
         {
             GameObject go = t.gameObject;
-            if (!go.activeSelf)
+            Animator animator = go.GetComponent<Animator>();
+            if (!go.activeSelf || (animator != null && animator.GetCurrentAnimatorStateInfo(0).IsName("closed")))
                 return;
             string line = null;
             Button button = go.GetComponent<Button>();
@@ -348,14 +360,10 @@ namespace UnityEngine.Host
             if (button != null || toggle != null)
             {
                 Selectable s = (Selectable)button ?? toggle;
-                string label = "";
-                foreach (Text child in go.GetComponentsInChildren<Text>())
-                    if (child.isActiveAndEnabled && !string.IsNullOrEmpty(child.text.Trim()))
-                    {
-                        labels.Add(child);
-                        label = " " + Quote(child.text);
-                        break;
-                    }
+                Text labelText = LabelTextOf(go);
+                string label = labelText == null ? "" : " " + Quote(labelText.text);
+                if (labelText != null)
+                    labels.Add(labelText);
                 line = (button != null ? "[button] " : "[toggle] ") + go.name + label
                     + (toggle != null && button == null ? (toggle.isOn ? " on" : " off") : "")
                     + (CanPress(s) ? " [can press]" : " [blocked]");
@@ -373,6 +381,21 @@ namespace UnityEngine.Host
             }
             for (int i = 0; i < t.childCount; i++)
                 Describe(t.GetChild(i), indent, sb, labels);
+        }
+
+        // A button's or toggle's label: its first active child Text that says something.
+        private static Text LabelTextOf(GameObject go)
+        {
+            foreach (Text child in go.GetComponentsInChildren<Text>())
+                if (child.isActiveAndEnabled && !string.IsNullOrEmpty(child.text.Trim()))
+                    return child;
+            return null;
+        }
+
+        private static string LabelOf(GameObject go)
+        {
+            Text label = LabelTextOf(go);
+            return label == null ? null : label.text.Trim();
         }
 
         private static string Quote(string text)

@@ -187,7 +187,6 @@ public class MenuScreen : UIScreen
     {
         SaveLastSelection();
         ScreenManager.ShowScreen<IAPCatalogueScreen>();
-        Hide();
     }
 
     public void OnButton_UploadScore(int mode)
