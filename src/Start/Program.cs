@@ -47,6 +47,9 @@ public static class Program
             foreach (UIScreen screen in screens.ScreenDictionary.Values)
             {
                 string ui = screen.gameObject.activeInHierarchy && screen.IsVisible ? TextHost.DescribeUI(screen.gameObject) : "";
+                foreach (StackPreviewImage preview in ui.Length > 0 ? screen.GetComponentsInChildren<StackPreviewImage>() : new StackPreviewImage[0])
+                    if (preview.GetComponent<UnityEngine.UI.RawImage>().texture != null)
+                        ui += "[preview] stack " + preview.StackIndex + "\n";
                 if (ui.Length > 0)
                     sb.Append('[').Append(screen.name).Append("]\n").Append(ui);
             }

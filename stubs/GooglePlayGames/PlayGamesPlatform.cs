@@ -102,7 +102,22 @@ namespace GooglePlayGames
             IScore[] ranked = RankedScores(leaderboardId);
             IScore player = ranked.FirstOrDefault(s => s.userID == localUser.id);
             int first = start == LeaderboardStart.PlayerCentered && player != null ? Math.Max(0, player.rank - 1 - rowCount / 2) : 0;
-            callback(new LeaderboardScoreData(true, ranked.Skip(first).Take(rowCount).ToArray(), player));
+            var data = new LeaderboardScoreData(true, ranked.Skip(first).Take(rowCount).ToArray(), player);
+            var answer = new GameObject("LoadScores");
+            UnityEngine.Object.DontDestroyOnLoad(answer);
+            answer.AddComponent<ScoresAnswer>().answer = () => callback(data);
+        }
+    }
+
+    // The scores arrive on a later frame, as Play Games answers after a request to its server.
+    internal class ScoresAnswer : MonoBehaviour
+    {
+        internal Action answer;
+
+        private void Update()
+        {
+            Destroy(gameObject);
+            answer();
         }
     }
 }

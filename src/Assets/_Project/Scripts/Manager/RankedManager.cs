@@ -72,7 +72,7 @@ public class RankedManager : SingletonBehaviour<RankedManager>
             saveManager.PlayerStats.SetValue(PlayerStatType.DailyChallengesBestStreak, saveManager.PlayerStats.GetValue(PlayerStatType.DailyChallengesInARow));
         }
 
-        saveManager.PlayerStats.LastDailyTime = LastDailyPlayedTime;
+        saveManager.PlayerStats.LastDailyTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
     }
 
     public int GetDailyStack()

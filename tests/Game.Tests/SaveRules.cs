@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Saving: the game in progress, unlocks and settings across a restart, the save version.</summary>
+public class SaveRules
+{
+    [Fact]
+    public void Save_GameRestoredTileForTile()
+    {
+        G.Deal(-1);
+        G.TakePair();
+        G.TakePair();
+        string before = G.BoardText();
+        Assert.Equal(4, Stack.Instance.RemovedTiles.Count);
+
+        SaveManager.Instance.CreateStackData();
+        SaveManager.Instance.LoadStackData();
+        GameManager.Instance.RestoreGame();
+        G.WaitReady();
+
+        Assert.Equal(before, G.BoardText());
+    }
+
+    [Fact]
+    public void Save_UnlockedCategoryAndRankedFlagsSurviveARestart()
+    {
+        G.BootReturning();
+        SaveManager.Instance.UnlockCategory(2);
+        G.Restart();
+
+        var rm = ResourceManager.Instance;
+        int start = rm.GetCategoryStartIndex(2);
+        Assert.All(Enumerable.Range(start, rm.GetCategorySize(2)), i => Assert.True(G.Stats(i).Unlocked));
+        Assert.False(G.Stats(rm.GetCategoryStartIndex(3)).Unlocked);
+        Assert.True(SaveManager.Instance.IsCategoryUnlocked(2));
+        Assert.False(SaveManager.Instance.IsCategoryUnlocked(3));
+        var ranked = RankedManager.Instance.SocialSettings.RankedStacks;
+        Assert.NotEmpty(ranked);
+        Assert.All(ranked, r => Assert.True(G.Stats(r.StackIndex).Ranked));
+        Assert.False(G.Stats(Enumerable.Range(0, 1201).First(i => ranked.All(r => r.StackIndex != i))).Ranked);
+    }
+
+    [Fact]
+    public void Save_SettingsAndStatsAppliedAtTheNextStart()
+    {
+        G.BootReturning();
+        ThemeManager.Instance.ChangeTileTheme(1);
+        GameManager.Instance.ChangeLanguage(Language.German);
+        var yesterday = System.DateTime.Today.AddDays(-1);
+        SaveManager.Instance.PlayerStats.LastDailyTime = yesterday;
+        SaveManager.Instance.PlayerStats.SetValue(PlayerStatType.DailyChallengesInARow, 4);
+        G.Restart();
+
+        Assert.Equal(1, ThemeManager.Instance.TileThemeIndex);
+        Assert.Equal(Language.German, SheetManager.CurrentLanguage);
+        Assert.Equal(yesterday, SaveManager.Instance.PlayerStats.LastDailyTime);
+        Assert.Equal(4, SaveManager.Instance.PlayerStats[PlayerStatType.DailyChallengesInARow]);
+    }
+
+    [Fact]
+    public void Save_OfAnotherVersionIsDiscarded()
+    {
+        G.BootReturning();
+        SaveManager.Instance.PlayerStats.SetValue(PlayerStatType.Experience, 40);
+        SaveManager.Instance.SaveData();
+        PlayerPrefs.SetInt("SaveVersion", SaveGameData.Version - 1);
+        PlayerPrefs.Save();
+        G.Boot(G.Folder);
+
+        Assert.Equal(0, SaveManager.Instance.PlayerStats[PlayerStatType.Experience]);
+        Assert.Equal(0, SaveManager.Instance.PlayerStats[PlayerStatType.TotalSolvedStacks]);
+        Assert.True(GameManager.Instance.IsTutorial);
+    }
+}
