@@ -50,6 +50,9 @@ public static class Program
                 foreach (StackPreviewImage preview in ui.Length > 0 ? screen.GetComponentsInChildren<StackPreviewImage>() : new StackPreviewImage[0])
                     if (preview.GetComponent<UnityEngine.UI.RawImage>().texture != null)
                         ui += "[preview] stack " + preview.StackIndex + "\n";
+                var shown = ui.Length > 0 ? screen.GetComponentsInChildren<StackPreviewElement>().Where(e => e.preview.isActiveAndEnabled && e.preview.texture != null) : Enumerable.Empty<StackPreviewElement>();
+                if (shown.Any())
+                    ui += "[previews] stacks " + string.Join(" ", shown.Select(e => e.StackId)) + "\n";
                 if (ui.Length > 0)
                     sb.Append('[').Append(screen.name).Append("]\n").Append(ui);
             }

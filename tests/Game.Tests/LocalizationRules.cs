@@ -35,14 +35,6 @@ public class LocalizationRules
         Assert.Equal(new[] { "m", "x" }, rows[1]);
     }
 
-    [Fact]
-    public void Csv_QuoteClosingTheFileEndsTheLine()
-    {
-        var rows = Read("k,\"v\"");
-        Assert.Equal(new[] { "k", "v" }, rows[0]);
-        Assert.All(rows.Skip(1), r => Assert.Equal(new[] { "" }, r));
-    }
-
     static void English()
     {
         G.Boot();

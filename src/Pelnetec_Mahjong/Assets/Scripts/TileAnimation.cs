@@ -37,7 +37,7 @@ public class TileAnimation : MonoBehaviour
         float t1 = 0.0f;
         float t2 = 0.0f;
 
-        Vector3 originalPosition = startPosition;
+        Vector3 originalPosition = transform.position;
 
         Vector3 finalPosition = Vector3.Lerp(startPosition, targetPosition, 0.5f);
         finalPosition.z = 0f;

@@ -74,7 +74,7 @@ public class LevelUpScreen : UIScreen
     
     public void SetCategoryCompleted(int categoryCompleted)
     {
-        achievementNameText.text = SheetManager.GetTextFromReference(categoryInfoString, ResourceManager.Instance.CategoryNames[categoryCompleted]);
+        achievementNameText.text = SheetManager.GetTextFromReference(categoryInfoString, ResourceManager.Instance.GetCategoryName(categoryCompleted));
 
         DisableAll();
         categoryContent.SetActive(true);
