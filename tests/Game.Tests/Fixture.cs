@@ -20,6 +20,8 @@ public static class G
         Engine.Reset();
         // The game's static language event outlives the destroyed world's text replacers.
         typeof(SheetManager).GetField("LanguageChanged", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        if (folder == null && Folder != null && Directory.Exists(Folder))
+            Directory.Delete(Folder, true);
         Folder = folder ?? Directory.CreateTempSubdirectory("mahjong-test-").FullName;
         Engine.SetPersistentDataPath(Folder);
         Program.Boot();

@@ -394,7 +394,7 @@ public class JobTests
         G.BootReturning();
         string screen = G.Run("click MenuScreen/Stacks", "wait 1", "click CategoryScreen/UnlockAll", "wait 1", "screen");
         Assert.Contains("[IAPCatalogueScreen]", screen);
-        Assert.Contains("Price: \"1.99 USD\"", screen);
+        Assert.Equal(2, screen.Split("Price: \"1.99 USD\"").Length - 1);
 
         screen = G.Run("click IAPCatalogueScreen/UnlockAll", "wait 1", "screen");
         Assert.Contains("Content: \"The purchase could not be completed.\"", screen);
