@@ -496,8 +496,18 @@ public class JobTests
         string screen = G.Run("click MenuScreen/Settings", "wait 1", "click SettingsScreen/Ok", "wait 1", "screen");
         Assert.Contains("DemoGamesLeft: \"Demo: 5 games left\"", screen);
 
-        Stats.SetValue(PlayerStatType.TotalTimesPlayed, 5);
-        screen = G.Run("click MenuScreen/QuickPlay", "wait 1", "screen");
+        Stats.SetValue(PlayerStatType.TotalTimesPlayed, 4);
+        Save.SavedGame.DontAskForRater = true;
+        G.Play();
+        G.Win();
+        foreach (string button in new[] { "Replay", "NextStack" })
+        {
+            screen = G.Run("click VictoryScreen/" + button, "wait 1", "screen");
+            Assert.Contains("[DemoScreen]", screen);
+            Assert.Equal(GameManager.GameState.VICTORY, GameManager.Instance.CurrentGameState);
+            G.Run("click DemoScreen/Back", "wait 1");
+        }
+        screen = G.Run("click VictoryScreen/MainMenu", "wait 2", "click MenuScreen/QuickPlay", "wait 1", "screen");
         Assert.Contains("[DemoScreen]", screen);
         Assert.Contains("GamesLeft: \"0\"", screen);
         Assert.NotEqual(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);

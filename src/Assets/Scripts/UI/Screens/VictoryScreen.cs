@@ -139,14 +139,27 @@ public class VictoryScreen : UIScreen
             buttonRemoveFavourite.SetActive(favourite);
     }
 
+    private bool ShowDemoIfLocked()
+    {
+        if (!SaveManager.Instance.DemoLocked)
+            return false;
+        SaveLastSelection();
+        PersistentSingleton<GameManager>.Instance.ShowDemoInformation(LastSelection);
+        return true;
+    }
+
     public void OnButton_NextStack()
     {
+        if (ShowDemoIfLocked())
+            return;
         Hide();
         PersistentSingleton<GameManager>.Instance.NextStack();
     }
 
     public void OnButton_Replay()
     {
+        if (ShowDemoIfLocked())
+            return;
         Hide();
         PersistentSingleton<GameManager>.Instance.StartStack(PersistentSingleton<GameManager>.Instance.CurrentStack, false);
     }
