@@ -142,12 +142,12 @@ public static class B
         return toggle;
     }
 
-    public static Slider Slider(Transform parent, string name, UnityAction<float> call)
+    public static Slider Slider(Transform parent, string name, UnityAction<float> call, bool wholeNumbers = true)
     {
         Slider slider = Ui<Slider>(name, parent, 300f, 30f);
         slider.minValue = 0f;
         slider.maxValue = 10f;
-        slider.wholeNumbers = true;
+        slider.wholeNumbers = wholeNumbers;
         slider.onValueChanged.AddListener(call);
         return slider;
     }

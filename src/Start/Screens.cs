@@ -143,7 +143,7 @@ public static class Screens
         B.Text(t, "MusicVolumeLabel", "labelMusicVolume");
         Slider bgm = B.Slider(t, "MusicVolume", v => settings.ApplySettings());
         B.Text(t, "SensitivityLabel", "labelSensitivity");
-        Slider sensitivity = B.Slider(t, "Sensitivity", v => settings.ApplySettings());
+        Slider sensitivity = B.Slider(t, "Sensitivity", v => settings.ApplySettings(), false);
         MultistateToggle highlight = Multistate(t, "Highlight", "labelHighlight", "labelOff", "labelOn");
         MultistateToggle snap = Multistate(t, "PointerSnap", "labelPointerSnap", "labelOff", "labelOn");
         MultistateToggle help = Multistate(t, "HelpBar", "labelHelp", "labelOff", "labelOn");

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
-/// <summary>Counters: ads and the app rater by games, the daily streak, the demo's games.</summary>
+/// <summary>Counters: ads and the app rater by games, the daily streak, games played, the demo's games.</summary>
 public class CounterRules
 {
     [Fact]
@@ -98,6 +98,32 @@ public class CounterRules
         BoardManager.Instance.UpdateStats();
         Assert.Equal(1, SaveManager.Instance.PlayerStats[PlayerStatType.DailyChallengesCompleted]);
         Assert.True(RankedManager.Instance.DailySolved);
+    }
+
+    [Fact]
+    public void TimesPlayed_CountedAtTheFirstMoveOfAGameLeftUnfinished()
+    {
+        G.Deal(-1);
+        int stack = GameManager.Instance.CurrentStack;
+        G.TakePair();
+        G.TakePair();
+        GameManager.Instance.StartStack(stack);
+        G.WaitReady();
+        Assert.Equal(1, G.Stats(stack).TimesPlayed);
+    }
+
+    [Fact]
+    public void TimesPlayed_AContinuedGameCountedOnceAcrossARestart()
+    {
+        G.BootReturning();
+        G.Play();
+        G.TakePair();
+        int played = SaveManager.Instance.PlayerStats[PlayerStatType.TotalTimesPlayed];
+        G.Restart();
+        G.Play("click MenuScreen/Continue");
+        G.TakePair();
+        Assert.Equal(played, SaveManager.Instance.PlayerStats[PlayerStatType.TotalTimesPlayed]);
+        Assert.Equal(1, G.Stats(GameManager.Instance.CurrentStack).TimesPlayed);
     }
 
     [Fact]

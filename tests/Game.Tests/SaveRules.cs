@@ -59,6 +59,16 @@ public class SaveRules
     }
 
     [Fact]
+    public void Save_SensitivityKeptWhenAnotherSettingChanges()
+    {
+        G.BootReturning();
+        float sensitivity = SaveManager.Instance.SavedGame.Settings.Sensitivity;
+        G.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/MusicVolume 4", "click SettingsScreen/Ok", "wait 1");
+        Assert.Equal(0.4f, SaveManager.Instance.SavedGame.Settings.BGMVolume, 4);
+        Assert.Equal(sensitivity, SaveManager.Instance.SavedGame.Settings.Sensitivity, 4);
+    }
+
+    [Fact]
     public void Save_OfAnotherVersionIsDiscarded()
     {
         G.BootReturning();

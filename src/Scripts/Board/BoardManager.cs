@@ -82,6 +82,7 @@ public class BoardManager : SingletonBehaviour<BoardManager>
             UsedUndo = SaveManager.Instance.SavedStack.UsedUndo;
             UsedReshuffle = SaveManager.Instance.SavedStack.UsedReshuffle;
             UsedHint = SaveManager.Instance.SavedStack.UsedHint;
+            MoveMade = SaveManager.Instance.SavedStack.MoveMade;
         }
 
         GameManager.Instance.FirstGameSinceStart = false;
@@ -102,6 +103,7 @@ public class BoardManager : SingletonBehaviour<BoardManager>
                 SaveManager.Instance.PlayerStats.IncrementValue(PlayerStatType.TotalTimesPlayed, 1);
             }
             currentStackStats.TimesPlayed++;
+            UpdateStackStats();
             MoveMade = true;
         }
     }
