@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Random (xorshift128, repeatable after InitState).
+// Stand-in for Unity's UnityEngine.Random (xorshift128, seeded from the clock at start, repeatable after InitState).
 using System;
 
 namespace UnityEngine
@@ -15,7 +15,7 @@ namespace UnityEngine
 
         private static uint x, y, z, w;
 
-        static Random() { InitState(0x1234ABCD); }
+        static Random() { InitState((int)DateTime.Now.Ticks); }
 
         public static void InitState(int seed)
         {
