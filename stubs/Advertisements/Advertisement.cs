@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): every placement is ready and a shown ad ends Finished.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): every placement is ready and a shown ad ends Finished, unless a test says otherwise.
 using System;
 using UnityEngine.Host;
 
@@ -30,9 +30,16 @@ namespace UnityEngine.Advertisements
         /// <summary>Test-only: how the next shown ad ends (afterwards ads end Finished again).</summary>
         public static ShowResult NextResult = ShowResult.Finished;
 
+        /// <summary>Test-only: the state every placement reports (ready unless a test says otherwise).</summary>
+        public static PlacementState Placement = PlacementState.Ready;
+
         static Advertisement()
         {
-            Engine.Resetting += () => NextResult = ShowResult.Finished;
+            Engine.Resetting += () =>
+            {
+                NextResult = ShowResult.Finished;
+                Placement = PlacementState.Ready;
+            };
         }
 
         public static bool isInitialized
@@ -42,22 +49,22 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady()
         {
-            return true;
+            return Placement == PlacementState.Ready;
         }
 
         public static bool IsReady(string placementId)
         {
-            return true;
+            return Placement == PlacementState.Ready;
         }
 
         public static PlacementState GetPlacementState()
         {
-            return PlacementState.Ready;
+            return Placement;
         }
 
         public static PlacementState GetPlacementState(string placementId)
         {
-            return PlacementState.Ready;
+            return Placement;
         }
 
         public static void Show(ShowOptions showOptions)

@@ -219,6 +219,11 @@ public class JobTests
         Assert.InRange(BoardManager.Instance.Timer, timer, timer + 2f);
         Assert.True(BoardManager.Instance.UsedHint);
         Assert.False(BoardManager.Instance.UsedUndo);
+
+        // The saved game loaded (L) while a shuffle still deals: the board takes tiles again.
+        G.Run("key S", "key R", "frames 3", "key L");
+        G.WaitReady();
+        Assert.Equal(board, G.BoardText());
     }
 
     [Fact]
@@ -251,6 +256,16 @@ public class JobTests
         Assert.Contains("\"#4\" [can press]", screen);
         Assert.Contains("\"#11\" [can press]", screen);
         Assert.DoesNotContain("\"#12\" [can press]", screen);
+
+        // A preview scrolled out of view and back in shows again.
+        var element = ScreenManager.GetScreen<StackSelectionScreen>().GetComponentsInChildren<StackPreviewElement>().First(e => e.StackId == 4);
+        Assert.True(element.preview.isActiveAndEnabled);
+        element.transform.position += new Vector3(1000f, 0f, 0f);
+        G.Run("frames 2");
+        Assert.False(element.preview.isActiveAndEnabled);
+        element.transform.position -= new Vector3(1000f, 0f, 0f);
+        G.Run("wait 1");
+        Assert.True(element.preview.isActiveAndEnabled);
 
         screen = G.Run("click StackSelectionScreen/Completed", "wait 1", "screen");
         Assert.Contains("\"#4\" [can press]", screen);
@@ -435,6 +450,15 @@ public class JobTests
         screen = G.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
         Assert.False(G.Stats(31).Unlocked);
         Assert.Contains("The video could not be shown.", screen);
+
+        G.Run("click DialogPopupScreen/Confirm", "wait 0.5");
+        Advertisement.Placement = PlacementState.NotAvailable;
+        unlock.Show();
+        screen = G.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
+        Assert.False(G.Stats(31).Unlocked);
+        Assert.Contains("The video could not be shown.", screen);
+        Assert.DoesNotContain("[ProcessingScreen]", screen);
+        Advertisement.Placement = PlacementState.Ready;
 
         Save.RemoveAds();
         Save.SavedGame.RawGameStartedCount = first + 10;

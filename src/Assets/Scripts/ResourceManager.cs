@@ -371,6 +371,9 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
                 break;
         }
 
+        if (catSize > STACK_COUNT - GetCategoryStartIndex(categoryIndex))
+            catSize = STACK_COUNT - GetCategoryStartIndex(categoryIndex);
+
         return catSize;
 
     }
@@ -402,7 +405,7 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
     }
 
     public bool IsStacksCategoryComplete(int stackIndex) {
-        int categoryIndex = GetCategoryIndex(PersistentSingleton<GameManager>.Instance.CurrentStack);
+        int categoryIndex = GetCategoryIndex(stackIndex);
         return IsCategoryCompleted(categoryIndex);
     }
 

@@ -47,7 +47,7 @@ public class SaveManager : SingletonBehaviour<SaveManager> {
 			int raterCounter = SavedGame.PlayerStats.Statistics[PlayerStatType.TotalTimesPlayed] - SavedGame.LastRaterGameCount;
 
 			// show the first rater once the game count reaches the required first game count
-			if (SavedGame.PlayerStats.Statistics[PlayerStatType.TotalTimesPlayed] == PersistentSingleton<GameManager>.Instance.SocialSettings.StacksStartedBeforeFirstRater) {
+			if (SavedGame.LastRaterGameCount == 0 && SavedGame.PlayerStats.Statistics[PlayerStatType.TotalTimesPlayed] == PersistentSingleton<GameManager>.Instance.SocialSettings.StacksStartedBeforeFirstRater) {
 				return true;
 			}
             

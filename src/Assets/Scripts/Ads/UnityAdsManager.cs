@@ -179,6 +179,7 @@ public class UnityAdsManager : PersistentSingleton<UnityAdsManager>
 				}
 				OnRewardedAdResult -= callback;
 				ShowPromo();
+				ScreenManager.GetScreen<ProcessingScreen>().Kill();
 				break;
 		}
 	}
@@ -433,6 +434,7 @@ public class UnityAdsManager : PersistentSingleton<UnityAdsManager>
 		{
 			rewardedShown = true;
 			rewardedHidden = false;
+			rewardedApproved = false;
 			Debug.Log("Rewarded Ad shown");
 		}
 

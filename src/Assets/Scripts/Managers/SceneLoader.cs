@@ -38,7 +38,7 @@ public class SceneLoader : MonoBehaviour
                 splash.Hide();
             }
 
-            if (!splash.IsClosing && !splash.IsVisible)
+            if (!splash.IsClosing && !splash.IsVisible && unloadLoadingSceneOperation == null)
             {
                 var mainScene = SceneManager.GetSceneByBuildIndex(1);
                 SceneManager.SetActiveScene(mainScene);

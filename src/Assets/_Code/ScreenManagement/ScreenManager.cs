@@ -61,7 +61,7 @@ public class ScreenManager : SingletonBehaviour<ScreenManager>
     public static T GetScreen<T>() where T : UIScreen
     {
         UIScreen screen = SingletonBehaviour<ScreenManager>.Instance.screens.FirstOrDefault(s => s is T);
-        return (T)Convert.ChangeType(screen, typeof(T));
+        return (T)screen;
     }
 
     [Obsolete("Unless you really need to, use HideScreen<T> instead.")]

@@ -101,6 +101,7 @@ public class Stack : SingletonBehaviour<Stack>
         if (this.animationRoutine != null)
         {
             this.StopCoroutine(this.animationRoutine);
+            this.IsReady = true;
         }
 
         // Destroy all tiles.
@@ -190,7 +191,7 @@ public class Stack : SingletonBehaviour<Stack>
         var size = SingletonBehaviour<ThemeManager>.Instance.CurrentTileTheme.NeighbourOffset;
 
         Rect previousBounds = new Rect(this.dynamicBounds);
-        this.dynamicBounds = new Rect(0, 0, float.MinValue, float.MinValue);
+        this.dynamicBounds = new Rect(this.Tiles.Count > 0 ? (Vector2)this.Tiles[0].transform.position : Vector2.zero, Vector2.zero);
 
         foreach (Tile tile in this.Tiles)
         {
@@ -262,6 +263,8 @@ public class Stack : SingletonBehaviour<Stack>
 
             #region Set new bounds
 
+            if (tile == this.RawTiles[0])
+                dynamicBounds = new Rect(tilePos, Vector2.zero);
             if (tilePos.x + (tileSize.x / 2) > dynamicBounds.xMax)
                 dynamicBounds.xMax = tilePos.x + (tileSize.x / 2);
             if (tilePos.y + (tileSize.y / 2) > dynamicBounds.yMax)

@@ -34,7 +34,7 @@ public class FontManager
         }
         catch ( Exception e )
         {
-            Debug.LogError("FontManager: Error trying to load " + file.Split('.')[0] + " " + SheetManager.GetKeyNameFromText(rawText) + " " + e.Message);
+            Debug.LogError("FontManager: Error trying to load " + file.Split('.')[0] + " " + rawText + " " + e.Message);
         }
     }
 

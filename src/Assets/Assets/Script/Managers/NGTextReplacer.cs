@@ -152,7 +152,7 @@ public class NGTextReplacer : MonoBehaviour
 
     void SetText(int index, bool rebuild = true)
     {
-        if (TextObject != null)
+        if (TextObject != null && index < EntryList.Count)
         {
             TextObject.text = SheetManager.InsertVariables(EntryList[index].previewText, InsertedValues);
 

@@ -126,7 +126,7 @@ public class SheetManager
         //load all from abstract sheet to dictionary
         TextAsset textsFilePathAsset = Resources.Load<TextAsset>("DataFilesList");
 
-        textFilePaths.AddRange(textsFilePathAsset.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        textFilePaths.AddRange(textsFilePathAsset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
 
 
         foreach (string filePath in textFilePaths)

@@ -69,6 +69,7 @@ public class DialogPopupScreen : UIScreen
         base.OnHidden();
 
         onPlayNowPressed = null;
+        onOkPressed = null;
     }
 
     public void OnButton_Confirm()

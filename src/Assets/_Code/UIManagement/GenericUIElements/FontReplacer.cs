@@ -17,6 +17,11 @@ public class FontReplacer : MonoBehaviour
         SingletonBehaviour<ThemeManager>.Instance.UIThemeChanged += OnUIThemeChanged;
     }
 
+    private void OnDestroy()
+    {
+        SingletonBehaviour<ThemeManager>.Instance.UIThemeChanged -= OnUIThemeChanged;
+    }
+
     private void OnUIThemeChanged()
     {
         if (textComponent == null)

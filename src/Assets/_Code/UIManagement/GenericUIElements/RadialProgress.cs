@@ -62,6 +62,11 @@ public class RadialProgress : MonoBehaviour
         {
             RotateIndicator();
         }
+
+        if (this.value == 0 && hideFillOnZero)
+        {
+            fillImage.fillAmount = 0;
+        }
     }
 
     private void RotateIndicator()
@@ -105,10 +110,5 @@ public class RadialProgress : MonoBehaviour
 
         rotatedIndicator.transform.eulerAngles = endRotation;
         rotatedIndicator.SetActive(this.value > 0 || !hideKnobOnZero);
-        
-        if (this.value == 0 && hideFillOnZero)
-        {
-            fillImage.fillAmount = 0;
-        }
     }
 }

@@ -195,6 +195,7 @@ public class StackPreviewElement : MonoBehaviour, ISelectHandler
     private void UnloadTexture()
     {
         preview.enabled = false;
+        isPreviewGenerated = false;
     }
 
     private void SetNavigation(Selectable up, Selectable down, Selectable left, Selectable right)
@@ -206,6 +207,7 @@ public class StackPreviewElement : MonoBehaviour, ISelectHandler
         navigation.selectOnDown = down;
         navigation.selectOnLeft = left;
         navigation.selectOnRight = right;
+        selectable.navigation = navigation;
     }
 
     public void SetOnSelectEvent(Action<Transform> action)

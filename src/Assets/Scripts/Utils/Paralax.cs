@@ -120,6 +120,7 @@ public class Paralax : MonoBehaviour
 	private void OnBGThemeChanged()
 	{
 		var theme = ThemeManager.Instance.CurrentBGTheme;
+		parallaxActive = false;
 		if (theme.GradientEnabled)
 		{
 			if (gradientMaterial == null)
