@@ -129,6 +129,7 @@ public class AudioPlayer : PersistentSingleton<AudioPlayer> {
     }
 
     private void _ChangeMusic(MusicType musicType) {
+        StopAllCoroutines();
         StartCoroutine(ChangeMusic(musicType, 3.0f));
     }
 

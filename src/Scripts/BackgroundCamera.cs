@@ -11,7 +11,8 @@ public class BackgroundCamera : MonoBehaviour {
 
     private void Start() {
         BGCamera = GetComponent<Camera>();
-        startZ = BGCamera.transform.position.z;
+        startZ = BGCamera.orthographicSize;
+        startSizeMain = MainCamera.orthographicSize;
     }
 
     private void Update() {

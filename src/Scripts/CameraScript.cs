@@ -190,7 +190,7 @@ public class CameraScript : PersistentSingleton<CameraScript> {
         var newPos = tempPosition;
 
         if (CameraRect.width <= stackBounds.width) {
-            clampSize = CameraRect.width * (1.0f - Mathf.InverseLerp(MainCamera.orthographicSize, CAMERA_SIZE_MIN, dynamicMaxSize));
+            clampSize = CameraRect.width * (1.0f - Mathf.InverseLerp(CAMERA_SIZE_MIN, dynamicMaxSize, MainCamera.orthographicSize));
 
             if (CameraRect.xMin > stackBounds.xMax - clampSize) {
                 newPos.x = stackBounds.xMax - clampSize + CameraRect.width / 2.0f;
@@ -204,7 +204,7 @@ public class CameraScript : PersistentSingleton<CameraScript> {
         }
 
         if (CameraRect.height <= stackBounds.height) {
-            clampSize = CameraRect.height * (1.0f - Mathf.InverseLerp(MainCamera.orthographicSize, CAMERA_SIZE_MIN, dynamicMaxSize));
+            clampSize = CameraRect.height * (1.0f - Mathf.InverseLerp(CAMERA_SIZE_MIN, dynamicMaxSize, MainCamera.orthographicSize));
 
             if (CameraRect.yMin > stackBounds.yMax - clampSize) {
                 newPos.y = stackBounds.yMax - clampSize + CameraRect.height / 2.0f;
@@ -311,6 +311,9 @@ public class CameraScript : PersistentSingleton<CameraScript> {
         MainCamera.cullingMask &= ~(1 << LayerMask.NameToLayer("ExcludedFromSnapshot"));
         if (BackgroundRenderTexture == null || BackgroundRenderTexture.width != Screen.width ||
             BackgroundRenderTexture.height != Screen.height) {
+            if (BackgroundRenderTexture != null) {
+                BackgroundRenderTexture.Release();
+            }
             BackgroundRenderTexture = new RenderTexture(Screen.width, Screen.height, 16);
             BackgroundRenderTexture.Create();
         }

@@ -149,9 +149,9 @@ public class LeaderboardHandler
     }
 
     public void GetScores(string leaderboardID, Action<List<ScoreData>> onScoresRecieved) {
-        GetScores(leaderboardID, true);
         ScoresRecieved = null;
         ScoresRecieved += onScoresRecieved;
+        GetScores(leaderboardID, true);
     }
 
     void OnScoresRecieved()
@@ -186,6 +186,7 @@ public class LeaderboardHandler
         }
         else
         {
+            CreateScoreList();
             OnScoresRecieved();
         }
 
@@ -278,7 +279,7 @@ public class LeaderboardHandler
 
             PlayGamesPlatform.Instance.LoadScores(
                 leaderboardID,
-                LeaderboardStart.PlayerCentered,
+                playerCentered ? LeaderboardStart.PlayerCentered : LeaderboardStart.TopScores,
                 10,
                 LeaderboardCollection.Public,
                 LeaderboardTimeSpan.AllTime,

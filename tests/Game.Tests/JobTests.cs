@@ -198,6 +198,11 @@ public class JobTests
         Assert.Equal(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);
         Assert.Equal(1f, Time.timeScale);
         Assert.DoesNotContain("[PauseScreen]", G.Screen());
+
+        // Paused again while the background still fades out: it fades back in whole.
+        G.Run("key Escape", "wait 0.5", "click PauseScreen/Resume", "wait 0.4", "key Escape", "wait 1");
+        Assert.Equal(GameManager.GameState.PAUSE, GameManager.Instance.CurrentGameState);
+        Assert.Equal(1f, G.Field<CanvasGroup>(CameraScript.Instance.BackgroundSnapshot, "canvasGroup").alpha);
     }
 
     [Fact]
@@ -556,9 +561,11 @@ public class JobTests
         G.OnlyUnfinished(G.LargestOpenStack());
         G.Play();
         var camera = CameraScript.Instance.MainCamera;
-        float start = camera.orthographicSize;
+        var background = CameraScript.Instance.BackgroundCamera;
+        float start = camera.orthographicSize, backgroundStart = background.orthographicSize;
         G.Run("scroll 3", "frames 2");
         Assert.True(camera.orthographicSize < start);
+        Assert.InRange(background.orthographicSize, 0.1f, backgroundStart - 0.001f);
         G.Run("scroll 200", "frames 2");
         Assert.Equal(CameraScript.CAMERA_SIZE_MIN, camera.orthographicSize, 3);
 

@@ -15,6 +15,8 @@ public class Blur : MonoBehaviour {
                 var rt2 = RenderTexture.GetTemporary(width, height);
                 if (EffectMaterial != null) {
                     Graphics.Blit(rt, rt2, EffectMaterial);
+                } else {
+                    Graphics.Blit(rt, rt2);
                 }
 
                 RenderTexture.ReleaseTemporary(rt);
@@ -23,6 +25,8 @@ public class Blur : MonoBehaviour {
 
             Graphics.Blit(rt, dst);
             RenderTexture.ReleaseTemporary(rt);
+        } else {
+            Graphics.Blit(src, dst);
         }
     }
 }

@@ -10,7 +10,7 @@ public class RandomMovement : MonoBehaviour {
 
     private void Update() {
         transform.localPosition = new Vector3((Mathf.PerlinNoise(0.5f, Time.time * randomMovementSpeed) - 0.5f) * randomMovementRadius,
-                (Mathf.PerlinNoise(0.5f, Time.time * randomMovementSpeed) - 0.5f) * randomMovementRadius,
+                (Mathf.PerlinNoise(Time.time * randomMovementSpeed, 0.5f) - 0.5f) * randomMovementRadius,
                 (Mathf.PerlinNoise(1, Time.time * randomMovementSpeed) - 0.5f) * randomMovementRadius);
 
         transform.rotation = Quaternion.AngleAxis((Mathf.PerlinNoise(0.5f, Time.time * randomrotationtSpeed) - 0.5f) *

@@ -39,7 +39,7 @@ public class ButtonKeyBinder : MonoBehaviour
 		case SwitchButton.X:
 		case SwitchButton.A:
 		case SwitchButton.Any:
-			return Input.GetKeyDown(KeyCode.KeypadEnter);
+			return Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return);
 		default:
 			return false;
 		}

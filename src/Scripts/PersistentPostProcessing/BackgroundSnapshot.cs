@@ -30,6 +30,8 @@ public class BackgroundSnapshot : MonoBehaviour
         {
             SetPrevious(texture);
             StopAllCoroutines();
+            currentImage.color = new Color(1, 1, 1, 1);
+            isTransitioning = false;
         }
     }
 
@@ -73,6 +75,8 @@ public class BackgroundSnapshot : MonoBehaviour
     {
         if(previousTexture == null || previousTexture.width != texture.width || previousTexture.height != texture.height)
         {
+            if(previousTexture != null)
+                previousTexture.Release();
             previousTexture = new RenderTexture(texture);
             previousTexture.Create();
         }
@@ -111,7 +115,7 @@ public class BackgroundSnapshot : MonoBehaviour
             }
             else
             {
-                if(!currentImage.enabled)
+                if(!currentImage.enabled || canvasGroup.alpha < 1)
                     StartCoroutine(Fade(0, 1));
             }
         }

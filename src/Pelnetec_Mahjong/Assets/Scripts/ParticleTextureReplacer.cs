@@ -19,6 +19,7 @@ public class ParticleTextureReplacer : MonoBehaviour
     private void OnDestroy()
     {
         SingletonBehaviour<ThemeManager>.Instance.TileThemeChanged -= Refresh;
+        Destroy(psRenderer.material);
     }
 
     private void OnEnable()

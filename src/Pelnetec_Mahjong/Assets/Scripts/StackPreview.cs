@@ -98,6 +98,8 @@ public class StackPreview : MonoBehaviour
     {
         if (rt == null || width != rt.width || height != rt.height)
         {
+            if (rt != null)
+                rt.Release();
             rt = new RenderTexture(width, height, 24);
             rt.width = width;
             rt.height = height;
