@@ -4,14 +4,14 @@ public class BackgroundCamera : MonoBehaviour {
     public Camera MainCamera;
 
     private Camera BGCamera;
-    private float  startZ;
+    private float  startSizeBackground;
     private float  startSizeMain;
 
     private Vector3 lastMousePosition;
 
     private void Start() {
         BGCamera = GetComponent<Camera>();
-        startZ = BGCamera.orthographicSize;
+        startSizeBackground = BGCamera.orthographicSize;
         startSizeMain = MainCamera.orthographicSize;
     }
 
@@ -19,6 +19,6 @@ public class BackgroundCamera : MonoBehaviour {
         var newPos = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, transform.position.z);
         transform.position = newPos;
 
-        BGCamera.orthographicSize = startZ - ((startSizeMain - MainCamera.orthographicSize) / 20.0f);
+        BGCamera.orthographicSize = startSizeBackground - ((startSizeMain - MainCamera.orthographicSize) / 20.0f);
     }
 }

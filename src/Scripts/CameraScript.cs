@@ -35,7 +35,7 @@ public class CameraScript : PersistentSingleton<CameraScript> {
     private int                   zoomPressed;
 
     private Vector3               tempPosition;
-    private Vector3               tempPosition2;
+    private Vector3               savedPosition;
     private Vector3               startMousePosition;
     private Vector2               tempVector2;
 
@@ -105,16 +105,16 @@ public class CameraScript : PersistentSingleton<CameraScript> {
             if (!dragging && BoardInputManager.Instance.TilePointer.Active) {
                 if (CameraRect.width <= stackBounds.width || CameraRect.height <= stackBounds.height) {
                     tempPosition = BoardInputManager.Instance.TilePointer.transform.position;
-                    tempPosition2 = newTargetPosition;
+                    savedPosition = newTargetPosition;
                     newTargetPosition = GetDraggingCorrection(tempPosition);
                 }
             }
 
-            tempPosition2 = MainCamera.transform.position;
+            savedPosition = MainCamera.transform.position;
             MainCamera.transform.position = newTargetPosition;
             CameraRect = GetCameraBounds();
             stackBounds = GetStackBounds();
-            MainCamera.transform.position = tempPosition2;
+            MainCamera.transform.position = savedPosition;
 
             tempPosition = newTargetPosition;
 

@@ -112,13 +112,13 @@ public class LeaderboardHandler
     {
         AuthCheck();
 
-        ScoreSubmissionEntry newTarget = new ScoreSubmissionEntry(leaderboardID, value);
+        ScoreSubmissionEntry entry = new ScoreSubmissionEntry(leaderboardID, value);
         if (waitingForCallback) {
-            submissionQueue.Enqueue(newTarget);
+            submissionQueue.Enqueue(entry);
         }
         else
         {
-            ReportScore(newTarget);
+            ReportScore(entry);
         }
     }
 

@@ -193,19 +193,19 @@ public class SaveManager : SingletonBehaviour<SaveManager> {
 
 	public StackStats GetSavedStackStats(int index) {
 
-        return savedGame.GetStackData(index);
+        return savedGame.GetStackStats(index);
 
     }
 
     public StackStats GetCurrentStackStats() {
 
-        return savedGame.GetStackData(PersistentSingleton<GameManager>.Instance.CurrentStack);
+        return savedGame.GetStackStats(PersistentSingleton<GameManager>.Instance.CurrentStack);
 
     }
 
     public void UpdateStackStats(int index, StackStats stats) {
 
-        savedGame.SetStackData(index, stats);
+        savedGame.SetStackStats(index, stats);
 
     }
     

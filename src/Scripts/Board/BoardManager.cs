@@ -64,7 +64,7 @@ public class BoardManager : SingletonBehaviour<BoardManager>
 
         ProgressionManager.Instance.UpdateDisplayExpValue();
 
-        currentStackStats = SaveManager.Instance.SavedGame.GetStackData(GameManager.Instance.CurrentStack);
+        currentStackStats = SaveManager.Instance.SavedGame.GetStackStats(GameManager.Instance.CurrentStack);
         Timer = GameManager.Instance.FromSave ? SaveManager.Instance.SavedStack.Time : 0;
 
         Stack.Instance.GenerateStack(GameManager.Instance.CurrentStack, GameManager.Instance.FromSave);

@@ -61,22 +61,22 @@ public class  EffectManager : SingletonBehaviour<EffectManager> {
         }
     }
 
-    public void PlaySpawnFx(Transform transform) {
-        tileSpawnFx.transform.position = transform.position;
+    public void PlaySpawnFx(Transform target) {
+        tileSpawnFx.transform.position = target.position;
         tileSpawnFx.Play();
     }
 
-    public ParticleSystem PlayTileTrailFx(Transform transform) {
+    public ParticleSystem PlayTileTrailFx(Transform target) {
         ParticleSystem ps = tileTrailFxPool.Spawn();
-        ps.transform.SetParent(transform);
+        ps.transform.SetParent(target);
         ps.transform.localPosition = Vector3.zero;
         ps.Play();
         return ps;
     }
 
-    public ParticleSystem PlayTileHintFx(Transform transform) {
+    public ParticleSystem PlayTileHintFx(Transform target) {
         ParticleSystem ps = tileHintFxPool.Spawn();
-        ps.transform.SetParent(transform);
+        ps.transform.SetParent(target);
         ps.transform.localPosition = Vector3.zero;
         ps.Play();
         return ps;

@@ -101,7 +101,7 @@ public class TilePointer : MonoBehaviour
     
         float tempDist = float.MaxValue;
         float distance = 0.0f;
-        bool betterPair = false;
+        bool foundNearbyTile = false;
         Tile finalTile = null;
         Tile tempTile = null;
         bool highlightPair = false;
@@ -128,7 +128,7 @@ public class TilePointer : MonoBehaviour
                     {
                         finalTile = tempTile;
                         tempDist = distance;
-                        betterPair = true;
+                        foundNearbyTile = true;
                     }
                     if(highlightPair)
                         break;
@@ -137,7 +137,7 @@ public class TilePointer : MonoBehaviour
         }
 
         // If nothing around the cursor, then highlight the closest tile in the stack
-        if(!betterPair)
+        if(!foundNearbyTile)
         {
             finalTile = Stack.Instance.GetClosestTile(transform.position);
         }

@@ -10,7 +10,7 @@ public class BackgroundSnapshot : MonoBehaviour
     private RawImage previousImage;
     private float victoryDelay = 3.0f;
 
-    private bool transitioning;
+    private bool fading;
     private bool initialized;
     private GameManager.GameState previousState;
     private float victoryDelayTimer;
@@ -124,7 +124,7 @@ public class BackgroundSnapshot : MonoBehaviour
     private IEnumerator Fade(float from, float to)
     {
         currentImage.enabled = true;
-        transitioning = true;
+        fading = true;
         float t = 0.0f;
         float duration = 0.5f;
         canvasGroup.alpha = from;
@@ -143,7 +143,7 @@ public class BackgroundSnapshot : MonoBehaviour
 
         if(to == 0)
             currentImage.enabled = false;
-        transitioning = false;
+        fading = false;
         
     }
 }

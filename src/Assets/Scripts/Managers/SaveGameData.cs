@@ -135,14 +135,14 @@ public class SaveGameData
 		}
 	}
 
-	public StackStats GetStackData(int index)
+	public StackStats GetStackStats(int index)
 	{
 		return StackSaveData[index];
 	}
 
-	public void SetStackData(int index, StackStats stackData)
+	public void SetStackStats(int index, StackStats stats)
 	{
-		StackSaveData[index] = stackData;
+		StackSaveData[index] = stats;
 	}
 
 	public void PrepareSave(PlayerStatsData playerStats)

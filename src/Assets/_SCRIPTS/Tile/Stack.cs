@@ -235,9 +235,9 @@ public class Stack : SingletonBehaviour<Stack>
 
         Vector3 tilePos = Vector3.zero;
 
-        Vector3[] leftNeighbours = new[] { new Vector3(2f, -1f, 0f), new Vector3(2f, 1f, 0f), new Vector3(2f, 0f, 0f) };
-        Vector3[] rightNeighbours = new[] { new Vector3(-2f, -1f, 0f), new Vector3(-2f, 1f, 0f), new Vector3(-2f, 0f, 0f) };
-        Vector3[] topNeighbours = new[]
+        Vector3[] rightNeighbourOffsets = new[] { new Vector3(2f, -1f, 0f), new Vector3(2f, 1f, 0f), new Vector3(2f, 0f, 0f) };
+        Vector3[] leftNeighbourOffsets = new[] { new Vector3(-2f, -1f, 0f), new Vector3(-2f, 1f, 0f), new Vector3(-2f, 0f, 0f) };
+        Vector3[] topNeighbourOffsets = new[]
         { 
             new Vector3(0f, 0f, 1f),
             new Vector3(1f, 1f, 1f),
@@ -279,7 +279,7 @@ public class Stack : SingletonBehaviour<Stack>
 
             #region Assign neighbours
 
-            foreach (Vector3 offset in topNeighbours)
+            foreach (Vector3 offset in topNeighbourOffsets)
             {
                 for (int z = 0; z < 10; z ++)
                 {
@@ -293,7 +293,7 @@ public class Stack : SingletonBehaviour<Stack>
                 }
             }
 
-            foreach (Vector3 offset in leftNeighbours)
+            foreach (Vector3 offset in rightNeighbourOffsets)
             {
                 if (this.tileGrid.ContainsKey(offset + tile.position))
                 {
@@ -302,7 +302,7 @@ public class Stack : SingletonBehaviour<Stack>
                 }
             }
 
-            foreach (Vector3 offset in rightNeighbours)
+            foreach (Vector3 offset in leftNeighbourOffsets)
             {
                 if (this.tileGrid.ContainsKey(offset + tile.position))
                 {
@@ -354,11 +354,11 @@ public class Stack : SingletonBehaviour<Stack>
         if (!onlyTilesOnBoard || this.RemovedTiles == null)
             this.RemovedTiles = new List<Tile>();
 
-        int shaxWuNumber = 0;
+        int excludedTileCount = 0;
 
-        var idsNum1 = new List<int>();
-        var idsNum2 = new List<int>();
-        var idsNum3 = new List<int>();
+        var regularIds = new List<int>();
+        var seasonIds = new List<int>();
+        var flowerIds = new List<int>();
 
         if (onlyTilesOnBoard)
         {
@@ -368,36 +368,36 @@ public class Stack : SingletonBehaviour<Stack>
                     tile.tileAnimation.Stop();
 
                 if (tile.ID >= 0 && tile.ID < 34)
-                    idsNum1.Add(tile.ID);
+                    regularIds.Add(tile.ID);
                 else if (tile.ID >= 34 && tile.ID < 38)
-                    idsNum2.Add(tile.ID);
+                    seasonIds.Add(tile.ID);
                 else if (tile.ID >= 38)
-                    idsNum3.Add(tile.ID);
+                    flowerIds.Add(tile.ID);
                 else
                     Debug.Log("WTF?!");
             }
         }
         else
         {
-            var shuffleCount = 4;
+            var copiesPerId = 4;
             if (PersistentSingleton<GameManager>.Instance.IsTutorial)
-                shuffleCount = 2;
-            for (int i = 0; i < shuffleCount; i++)
+                copiesPerId = 2;
+            for (int i = 0; i < copiesPerId; i++)
             {
-                idsNum1.AddRange(Enumerable.Range(0, 27));
-                idsNum1.AddRange(Enumerable.Range(27, 7));
+                regularIds.AddRange(Enumerable.Range(0, 27));
+                regularIds.AddRange(Enumerable.Range(27, 7));
             }
-            idsNum2.AddRange(Enumerable.Range(34, 4));
-            idsNum3.AddRange(Enumerable.Range(38, 4));
+            seasonIds.AddRange(Enumerable.Range(34, 4));
+            flowerIds.AddRange(Enumerable.Range(38, 4));
         }
 
 
         
-        int tileNum = this.Tiles.Count - shaxWuNumber;
+        int tileNum = this.Tiles.Count - excludedTileCount;
         int rnd;
         Tile tile1;
         Tile tile2 = null;
-        int index;
+        int remainingIdCount;
 
         for (int i = 0; i < this.Tiles.Count; i++)
             Tiles[i].UpdateState();
@@ -405,7 +405,7 @@ public class Stack : SingletonBehaviour<Stack>
         var pairedTiles = new List<Tile>();
         FreeProcessedTiles();
         var availableTiles = new List<Tile>(this.Tiles.Where((s) => s.isSelectable));
-        var availableTiles2 = new List<Tile>(availableTiles);
+        var secondTileCandidates = new List<Tile>(availableTiles);
 
         for (int i = 0; i < tileNum / 2; i++)
         {
@@ -413,32 +413,32 @@ public class Stack : SingletonBehaviour<Stack>
                 return false;
 
             tile1 = availableTiles[UnityEngine.Random.Range(0, availableTiles.Count)];
-            availableTiles2.Remove(tile1);
-            tile2 = availableTiles2[UnityEngine.Random.Range(0, availableTiles2.Count)];
-            availableTiles2.Remove(tile2);
+            secondTileCandidates.Remove(tile1);
+            tile2 = secondTileCandidates[UnityEngine.Random.Range(0, secondTileCandidates.Count)];
+            secondTileCandidates.Remove(tile2);
 
-            index = idsNum1.Count + idsNum2.Count + idsNum3.Count;
-            rnd = UnityEngine.Random.Range(0, index);
-            if (idsNum3.Count == 1 || idsNum2.Count == 1 || idsNum1.Count == 1)
+            remainingIdCount = regularIds.Count + seasonIds.Count + flowerIds.Count;
+            rnd = UnityEngine.Random.Range(0, remainingIdCount);
+            if (flowerIds.Count == 1 || seasonIds.Count == 1 || regularIds.Count == 1)
             {
                 Debug.LogError("ID list count is 1");
             }
-            if (rnd >= idsNum1.Count + idsNum2.Count && idsNum3.Count > 0)
+            if (rnd >= regularIds.Count + seasonIds.Count && flowerIds.Count > 0)
             {
-                AssignUnusedId(tile1, ref idsNum3);
-                AssignUnusedId(tile2, ref idsNum3);
+                AssignUnusedId(tile1, ref flowerIds);
+                AssignUnusedId(tile2, ref flowerIds);
             }
-            else if (rnd >= idsNum1.Count && idsNum2.Count > 0)
+            else if (rnd >= regularIds.Count && seasonIds.Count > 0)
             {
                 // 2nd assignment - 4 different [flower/season] tiles in one pair
-                AssignUnusedId(tile1, ref idsNum2);
-                AssignUnusedId(tile2, ref idsNum2);
+                AssignUnusedId(tile1, ref seasonIds);
+                AssignUnusedId(tile2, ref seasonIds);
             }
-            else if (idsNum1.Count > 0)
+            else if (regularIds.Count > 0)
             {
-                AssignUnusedId(tile1, ref idsNum1);
+                AssignUnusedId(tile1, ref regularIds);
                 tile2.ID = tile1.ID;
-                idsNum1.Remove(tile1.ID);
+                regularIds.Remove(tile1.ID);
             }
             else
             {
@@ -460,10 +460,10 @@ public class Stack : SingletonBehaviour<Stack>
             neighbours.AddRange(tile2.data.rightNeighbours);
             foreach (var neighbour in neighbours)
             {
-                if (neighbour.tile.isSelectable && !availableTiles2.Contains(neighbour.tile))
+                if (neighbour.tile.isSelectable && !secondTileCandidates.Contains(neighbour.tile))
                 {
                     availableTiles.Add(neighbour.tile);
-                    availableTiles2.Add(neighbour.tile);
+                    secondTileCandidates.Add(neighbour.tile);
                 }
             }
 
@@ -481,7 +481,7 @@ public class Stack : SingletonBehaviour<Stack>
     /// <summary>
     /// Randomly assigns IDs
     /// </summary>
-    private void AssignUnusedId(Tile tile1, ref List<int> idList)
+    private void AssignUnusedId(Tile tile, ref List<int> idList)
     {
         if (idList.Count == 0)
         {
@@ -490,7 +490,7 @@ public class Stack : SingletonBehaviour<Stack>
         }
 
         int index = UnityEngine.Random.Range(0, idList.Count);
-        tile1.ID = idList[index];
+        tile.ID = idList[index];
         idList.RemoveAt(index);
     }
 
@@ -862,15 +862,15 @@ public class Stack : SingletonBehaviour<Stack>
     {
         Tile closestTile = null;
         float distance;
-        float closestDistanceSqr = float.MaxValue;
+        float closestDistance = float.MaxValue;
 
         foreach (Tile tile in this.Tiles)
         {
             distance = Vector2.Distance(tile.center.position, worldPosition);
-            if (tile.isSelectable && distance <= closestDistanceSqr)
+            if (tile.isSelectable && distance <= closestDistance)
             {
                 closestTile = tile;
-                closestDistanceSqr = distance;
+                closestDistance = distance;
             }
         }
 

@@ -51,12 +51,12 @@ public class ThemesScreen : UIScreen {
     }
 
 
-    public void Show( ThemeType currentThemeType ) {
+    public void Show( ThemeType themeType ) {
         ignoreValueChange = true;
         Show();
         Initialize();
-        SetType(currentThemeType);
-        toggles[(int)currentThemeType].isOn = true;
+        SetType(themeType);
+        toggles[(int)themeType].isOn = true;
         ignoreValueChange = false;
     }
 

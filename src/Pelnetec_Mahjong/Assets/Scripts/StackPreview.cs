@@ -26,7 +26,7 @@ public class StackPreview : MonoBehaviour
         get { return _instance; }
     }
 
-    private void Instantiate()
+    private void RegisterInstance()
     {
         if (_instance != null && _instance != this)
         {
@@ -40,7 +40,7 @@ public class StackPreview : MonoBehaviour
 
     private void Awake()
     {
-        Instantiate();
+        RegisterInstance();
         previewCamera = GetComponentInChildren<Camera>();
         previewCamera.enabled = false;
         this.previewTiles = new PooledList<PreviewTile>(this.previewTilePrefab, transform);
@@ -52,13 +52,13 @@ public class StackPreview : MonoBehaviour
         InitializeRenderTexture(width, height, ref rt);
 
         Vector3 position, offsetPoint;
-        var tilePositions = SingletonBehaviour<SaveManager>.Instance.SavedStack.Tiles.Union(SingletonBehaviour<SaveManager>.Instance.SavedStack.RemovedTiles).ToList();
+        var savedTiles = SingletonBehaviour<SaveManager>.Instance.SavedStack.Tiles.Union(SingletonBehaviour<SaveManager>.Instance.SavedStack.RemovedTiles).ToList();
 
 
         int count = 0;
         foreach (var tile in previewTiles)
         {
-            if (count >= tilePositions.Count)
+            if (count >= savedTiles.Count)
             {
                 tile.SpriteRenderer.enabled = false;
                 continue;
@@ -66,7 +66,7 @@ public class StackPreview : MonoBehaviour
 
             tile.SpriteRenderer.enabled = true;
 
-            position = new Vector3(tilePositions[count].position[0], tilePositions[count].position[1], tilePositions[count].position[2]);
+            position = new Vector3(savedTiles[count].position[0], savedTiles[count].position[1], savedTiles[count].position[2]);
             offsetPoint = Vector3.Scale(position / 2f, tileSize);
 
             offsetPoint.x += layerOffset.x * position.z;
@@ -80,7 +80,7 @@ public class StackPreview : MonoBehaviour
             offsetPoint += transform.position;
 
             tile.SetSprite((int)position.z);
-            tile.SetRemoved(tilePositions[count].isRemoved);
+            tile.SetRemoved(savedTiles[count].isRemoved);
             tile.transform.position = offsetPoint;
             tile.transform.localScale = previewTilePrefab.transform.localScale / Scale;
             tile.SetSortingOrder((int)(position.x - position.y) * 2 + (int)(position.z * 1000));

@@ -31,7 +31,7 @@ public class TileAnimation : MonoBehaviour
         trailParticles = SingletonBehaviour<EffectManager>.Instance.PlayTileTrailFx(transform);
 
         bool removeFxPlayed = false;
-        bool vibrationPlayed = false;
+        bool collectSoundPlayed = false;
         stopped = false;
 
         float t1 = 0.0f;
@@ -111,7 +111,7 @@ public class TileAnimation : MonoBehaviour
                 SingletonBehaviour<EffectManager>.Instance.PlayRemoveFx(particlePosition, last);
             }
 
-            if (t1 > 0.98f && !vibrationPlayed)
+            if (t1 > 0.98f && !collectSoundPlayed)
             {
                 if (last)
                 {
@@ -119,7 +119,7 @@ public class TileAnimation : MonoBehaviour
                 }
 
                 AudioPlayer.PlaySound(PersistentSingleton<ResourceManager>.Instance.SFXSettings.TileCollected);
-                vibrationPlayed = true;
+                collectSoundPlayed = true;
             }
             
             yield return null;

@@ -12,8 +12,8 @@ public class FontManager
         var fontDictionary = SheetManager.Dictionaries["FontPresets"];
         fontPresets = new Dictionary<string, FontPreset>();
 
-        foreach ( var dictionary in fontDictionary ) {
-            var p = new FontPreset(dictionary.Key, dictionary.Value[0], dictionary.Value[1], int.Parse(dictionary.Value[2]));
+        foreach ( var row in fontDictionary ) {
+            var p = new FontPreset(row.Key, row.Value[0], row.Value[1], int.Parse(row.Value[2]));
             fontPresets.Add(p.ID, p);
             
         }

@@ -137,9 +137,9 @@ public class DialogPopupScreen : UIScreen
         ShowInformation(successHeaderString, iapSuccessString);
     }
 
-    public void ShowUnlockSuccess(Action onOkPressed)
+    public void ShowUnlockSuccess(Action onPlayNowPressed)
     {
-        ShowPlayNow(successHeaderString, unlockSuccessString, onOkPressed);
+        ShowPlayNow(successHeaderString, unlockSuccessString, onPlayNowPressed);
     }
 
     private void SetTexts(string header, string content)

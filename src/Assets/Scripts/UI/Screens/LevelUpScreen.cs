@@ -72,9 +72,9 @@ public class LevelUpScreen : UIScreen
         levelUpContent.SetActive(true);
     }
     
-    public void SetCategoryCompleted(int categoryCompleted)
+    public void SetCategoryCompleted(int categoryIndex)
     {
-        achievementNameText.text = SheetManager.GetTextFromReference(categoryInfoString, ResourceManager.Instance.GetCategoryName(categoryCompleted));
+        achievementNameText.text = SheetManager.GetTextFromReference(categoryInfoString, ResourceManager.Instance.GetCategoryName(categoryIndex));
 
         DisableAll();
         categoryContent.SetActive(true);
