@@ -16,8 +16,7 @@ public class BackgroundCamera : MonoBehaviour {
     }
 
     private void Update() {
-        var newPos = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, transform.position.z);
-        transform.position = newPos;
+        transform.position = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y, transform.position.z);
 
         BGCamera.orthographicSize = startSizeBackground - ((startSizeMain - MainCamera.orthographicSize) / 20.0f);
     }

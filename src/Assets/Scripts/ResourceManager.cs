@@ -263,8 +263,7 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
         for(int i = 0; i < stack.Length; i+=3) {
 
             if (stack[i + 2] < 5) {
-                TileData tile = new TileData(new Vector3(stack[i], -stack[i + 1], stack[i + 2]));
-                tileDataList.Add(tile);
+                tileDataList.Add(new TileData(new Vector3(stack[i], -stack[i + 1], stack[i + 2])));
             }
         }
 
@@ -299,9 +298,7 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
     }
 
     public byte[] GetStackBytes(string name) {
-        TextAsset stack = StacksBundle.LoadAsset<TextAsset>(name);
-        byte[] bytes = stack.bytes;
-        return bytes;
+        return StacksBundle.LoadAsset<TextAsset>(name).bytes;
     }
 
     #endregion
@@ -405,8 +402,7 @@ public class ResourceManager : PersistentSingleton<ResourceManager> {
     }
 
     public bool IsStacksCategoryComplete(int stackIndex) {
-        int categoryIndex = GetCategoryIndex(stackIndex);
-        return IsCategoryCompleted(categoryIndex);
+        return IsCategoryCompleted(GetCategoryIndex(stackIndex));
     }
 
     public bool IsCategoryCompleted(int categoryIndex) {

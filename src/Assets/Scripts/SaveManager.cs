@@ -117,8 +117,7 @@ public class SaveManager : SingletonBehaviour<SaveManager> {
     public void SaveData() {
 
         SavedGame.PrepareSave(PlayerStats);
-        string dataString = SerializeData(savedGame);
-        PlayerPrefs.SetString("SavedGameData", dataString);
+        PlayerPrefs.SetString("SavedGameData", SerializeData(savedGame));
         PlayerPrefs.SetInt("SaveVersion", SaveGameData.Version);
 
     }
@@ -171,14 +170,12 @@ public class SaveManager : SingletonBehaviour<SaveManager> {
     public void CreateStackData() {
         savedStack = new SavedStackData();
         savedStack.StackToData();
-        string dataString = SerializeData(savedStack);
-        PlayerPrefs.SetString("SavedStackData", dataString);
+        PlayerPrefs.SetString("SavedStackData", SerializeData(savedStack));
     }
 
     public void ClearSavedStack() {
         savedStack = new SavedStackData();
-        string dataString = SerializeData(savedStack);
-        PlayerPrefs.SetString("SavedStackData", dataString);
+        PlayerPrefs.SetString("SavedStackData", SerializeData(savedStack));
     }
 
     public void LoadStackData() {

@@ -166,13 +166,11 @@ public class BoardInputManager : SingletonBehaviour<BoardInputManager> {
 
     public void UpdateTouch() {
         if(Input.touchCount > 0) {
-            int directTouches = 0;
             for(int i = 0; i < Input.touches.Length; i++) {
                 tempTile = CastToTile(BoardManager.Instance.MainCamera.ScreenToWorldPoint(Input.touches[i].position));
                 if(Input.touches[i].phase == TouchPhase.Began) {
                     directControls = true;
                     SelectTile(tempTile);
-                    directTouches += 1;
                 }
             }
         }

@@ -252,8 +252,7 @@ public class BoardManager : SingletonBehaviour<BoardManager>
                 ProgressionManager.Instance.ProcessReward(RewardType.FirstSolve);
             }
 
-            bool categoryFinished = ResourceManager.Instance.IsStacksCategoryComplete(GameManager.Instance.CurrentStack);
-            if(categoryFinished) {
+            if(ResourceManager.Instance.IsStacksCategoryComplete(GameManager.Instance.CurrentStack)) {
                 SaveManager.Instance.PlayerStats.IncrementValue(PlayerStatType.CategoriesFinished, 1);
             }
         }

@@ -15,9 +15,7 @@ public class ButtonKeyBinder : MonoBehaviour
 
 	public void Update()
 	{
-		bool trigger = CheckSwitchTrigger() || CheckPCTrigger();
-
-		if (trigger)
+		if (CheckSwitchTrigger() || CheckPCTrigger())
 		{
 			Trigger();
 		}

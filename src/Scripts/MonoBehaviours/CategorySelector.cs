@@ -62,7 +62,6 @@ public class CategorySelector : MonoBehaviour, ISelectHandler
         this.index = index;
         List<StackData> stacks = PersistentSingleton<ResourceManager>.Instance.GetStacksByCategory(index);
         int solvedCount = stacks.Where(s => s.Stats.Finished == true).Count();
-        int count = stacks.Count - solvedCount;
         
         solvedCounter.text = solvedCount + "/" + stacks.Count;
         progressSlider.Value = (float)solvedCount / (float)stacks.Count;

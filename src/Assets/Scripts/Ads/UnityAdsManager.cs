@@ -237,8 +237,7 @@ public class UnityAdsManager : PersistentSingleton<UnityAdsManager>
 		}
 		else
 		{
-			var options = new ShowOptions { resultCallback = HandleRegularResult };
-			Advertisement.Show(options);
+			Advertisement.Show(new ShowOptions { resultCallback = HandleRegularResult });
 		}
 	}
 
@@ -311,8 +310,7 @@ public class UnityAdsManager : PersistentSingleton<UnityAdsManager>
 			}
 			else
 			{
-				var options = new ShowOptions { resultCallback = HandleRewardedResult };
-				Advertisement.Show(placement, options);
+				Advertisement.Show(placement, new ShowOptions { resultCallback = HandleRewardedResult });
 			}
 		}
 		else

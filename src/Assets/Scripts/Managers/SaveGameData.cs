@@ -67,9 +67,9 @@ public class SaveGameData
 
 	public void ValidateDefaultUnlocks()
 	{
-		if (StackSaveData.Length < 1201)
+		if (StackSaveData.Length < ResourceManager.STACK_COUNT)
 		{
-			var newStackSave = new StackStats[1201];
+			var newStackSave = new StackStats[ResourceManager.STACK_COUNT];
 
 			for (int i = 0; i < StackSaveData.Length; i++)
 			{

@@ -20,10 +20,10 @@ public class SceneLoader : MonoBehaviour
 
     public void Start()
 	{
-        mainSceneLoadOperation = SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);        // MainScene
+        mainSceneLoadOperation = SceneManager.LoadSceneAsync((int)Scene.MAIN, LoadSceneMode.Additive);
         mainSceneLoadOperation.allowSceneActivation = false;
 
-        stackSceneLoadOperation = SceneManager.LoadSceneAsync(2, LoadSceneMode.Additive);       // StackScene
+        stackSceneLoadOperation = SceneManager.LoadSceneAsync((int)Scene.STACK, LoadSceneMode.Additive);
         stackSceneLoadOperation.allowSceneActivation = false;
 
         splash.Show();
@@ -40,10 +40,9 @@ public class SceneLoader : MonoBehaviour
 
             if (!splash.IsClosing && !splash.IsVisible && unloadLoadingSceneOperation == null)
             {
-                var mainScene = SceneManager.GetSceneByBuildIndex(1);
-                SceneManager.SetActiveScene(mainScene);
+                SceneManager.SetActiveScene(SceneManager.GetSceneByBuildIndex((int)Scene.MAIN));
 
-                unloadLoadingSceneOperation = SceneManager.UnloadSceneAsync(0);
+                unloadLoadingSceneOperation = SceneManager.UnloadSceneAsync((int)Scene.LOAD);
                 unloadLoadingSceneOperation.allowSceneActivation = true;
                 GameManager.Instance.ShowUI();
             }

@@ -21,9 +21,7 @@ public class PlayerStatsData
 			ResetValues();
 		}
 
-		var values = Enum.GetValues(typeof(PlayerStatType));
-
-		foreach (PlayerStatType type in values)
+		foreach (PlayerStatType type in Enum.GetValues(typeof(PlayerStatType)))
 		{
 			if (!Statistics.ContainsKey(type))
 			{
@@ -36,9 +34,7 @@ public class PlayerStatsData
 	{
 		Statistics = new Dictionary<PlayerStatType, int>();
 
-		var values = Enum.GetValues(typeof(PlayerStatType));
-
-		foreach (PlayerStatType type in values)
+		foreach (PlayerStatType type in Enum.GetValues(typeof(PlayerStatType)))
 		{
 			Statistics.Add(type, 0);
 		}

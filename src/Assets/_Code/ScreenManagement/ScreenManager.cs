@@ -60,21 +60,18 @@ public class ScreenManager : SingletonBehaviour<ScreenManager>
 
     public static T GetScreen<T>() where T : UIScreen
     {
-        UIScreen screen = SingletonBehaviour<ScreenManager>.Instance.screens.FirstOrDefault(s => s is T);
-        return (T)screen;
+        return (T)SingletonBehaviour<ScreenManager>.Instance.screens.FirstOrDefault(s => s is T);
     }
 
     [Obsolete("Unless you really need to, use HideScreen<T> instead.")]
     private void HideScreen(string name)
     {
-        UIScreen screen = GetScreen(name);
-        screen.Hide();
+        GetScreen(name).Hide();
     }
 
     public static void HideScreen<T>() where T : UIScreen
     {
-        UIScreen screen = GetScreen<T>();
-        screen.Hide();
+        GetScreen<T>().Hide();
     }
 
     internal static void HideAll()
@@ -117,19 +114,17 @@ public class ScreenManager : SingletonBehaviour<ScreenManager>
     [Obsolete("Unless you really need to, use ShowScreen<T> instead.")]
     public void ShowScreen(string name)
     {
-        UIScreen screen = GetScreen(name);
-        screen.Show();
+        GetScreen(name).Show();
     }
 
     public static void ShowScreen<T>() where T : UIScreen
     {
-        UIScreen screen = GetScreen<T>();
-        screen.Show();
+        GetScreen<T>().Show();
     }
 
     public static void ToggleScreen<T>() where T : UIScreen
     {
-        UIScreen screen = (UIScreen)GetScreen<T>();
+        UIScreen screen = GetScreen<T>();
 
         if (screen.IsVisible)
         {

@@ -257,8 +257,7 @@ public class Stack : SingletonBehaviour<Stack>
         foreach (TileData tile in this.RawTiles)
         {
             this.GetTilePosition(ref tilePos, tile.position, tileSize, layerOffset);
-            var tileObject = Instantiate(this.tilePrefab, tilePos, Quaternion.Euler(Vector3.zero), this.transform).GetComponent<Tile>();
-            tileClass = tileObject as Tile;
+            tileClass = Instantiate(this.tilePrefab, tilePos, Quaternion.Euler(Vector3.zero), this.transform).GetComponent<Tile>();
             tileClass.data = tile;
 
             #region Set new bounds

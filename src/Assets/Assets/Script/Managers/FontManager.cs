@@ -64,7 +64,7 @@ public class FontPreset {
     public FontPreset(string id, string fontName, string style, int size)
     {
         ID = id;
-        Font = (Font)Resources.Load<Font>("Fonts/" + fontName);
+        Font = Resources.Load<Font>("Fonts/" + fontName);
         if (Font == null)
         {
             Debug.LogError("FontManager: Invalid font name - couldn't find '" + fontName + "' font file. Be sure it's located in /Resources/Fonts folder somewhere in the project.");

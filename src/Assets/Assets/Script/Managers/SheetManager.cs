@@ -191,8 +191,7 @@ public class SheetManager
 
     public static string ReplaceText(string text, string file)
     {
-        bool dummySuccessBool = false;
-        return ReplaceText(text, file, out dummySuccessBool);
+        return ReplaceText(text, file, out _);
     }
 
     public static string ReplaceText(string text, string file, out bool success)
@@ -211,9 +210,7 @@ public class SheetManager
         }
 
         newText += text.Substring(currentIndex, text.Length - currentIndex);
-        newText = GetTextFromReference(newText);
-
-        return newText;
+        return GetTextFromReference(newText);
     }
 
     public static string GetTextFromReference(string referenceString, params string[] insertedValues)
@@ -261,10 +258,9 @@ public class SheetManager
 
             string[] split = key.Split(new char[] { ':' });
 
-            bool dummySucess;
             if (split.Length == 2)
             {
-                processedString = FindKey(split[0], split[1], out dummySucess);
+                processedString = FindKey(split[0], split[1], out _);
             }
         }
         else
@@ -277,11 +273,9 @@ public class SheetManager
 
                 string[] split = key.Split(new char[] { ':' });
 
-                bool dummySucess;
-
                 if (split.Length == 2)
                 {
-                    processedString = processedString.Replace("{" + key + "}", FindKey(split[0], split[1], out dummySucess));
+                    processedString = processedString.Replace("{" + key + "}", FindKey(split[0], split[1], out _));
                 }
             }
         }

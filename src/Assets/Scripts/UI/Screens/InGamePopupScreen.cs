@@ -56,9 +56,7 @@ public class InGamePopupScreen : UIScreen
                 break;
         }
 
-        var instance = Instantiate(popupPrefab, transform, false);
-
-        instance.Set(headerStr, textStr, valueText);
+        Instantiate(popupPrefab, transform, false).Set(headerStr, textStr, valueText);
     }
 
     public override void Hide()
