@@ -6,10 +6,10 @@ using UnityEngine.Events;
 using UnityEngine.Host;
 using UnityEngine.UI;
 
-public static class B
+public static class Builder
 {
     // While true, listeners are persistent: Instantiate points them at the copy, as in a Unity prefab.
-    public static bool Prefab;
+    public static bool BuildingPrefab;
 
     private static RuntimeAnimatorController uiController;
 
@@ -21,7 +21,7 @@ public static class B
         return target;
     }
 
-    public static T So<T>(string name, params object[] fieldsAndValues) where T : ScriptableObject
+    public static T Asset<T>(string name, params object[] fieldsAndValues) where T : ScriptableObject
     {
         T so = ScriptableObject.CreateInstance<T>();
         so.name = name;
@@ -111,7 +111,7 @@ public static class B
 
     public static void On(UnityEvent e, UnityAction call)
     {
-        if (Prefab)
+        if (BuildingPrefab)
             UnityEventTools.AddPersistentListener(e, call);
         else
             e.AddListener(call);

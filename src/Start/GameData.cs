@@ -10,9 +10,9 @@ public static class GameData
 
     private static SFXSettings sfx;
 
-    public static SFXData Sfx(string name, float volume = 1f)
+    public static SFXData SoundEffect(string name, float volume = 1f)
     {
-        return B.So<SFXData>(name, "audioClip", Resources.Load<AudioClip>("Audio/" + name), "volume", volume, "randomizedPitch", 0.05f);
+        return Builder.Asset<SFXData>(name, "audioClip", Resources.Load<AudioClip>("Audio/" + name), "volume", volume, "randomizedPitch", 0.05f);
     }
 
     public static SFXSettings SFX
@@ -21,9 +21,9 @@ public static class GameData
         {
             if (sfx == null)
             {
-                sfx = B.So<SFXSettings>("SFXSettings");
+                sfx = Builder.Asset<SFXSettings>("SFXSettings");
                 foreach (var f in typeof(SFXSettings).GetFields())
-                    f.SetValue(sfx, Sfx(f.Name));
+                    f.SetValue(sfx, SoundEffect(f.Name));
             }
             return sfx;
         }
@@ -33,28 +33,28 @@ public static class GameData
     {
         var tiles = new List<TileTheme>();
         foreach (string name in TileThemes)
-            tiles.Add(B.So<TileTheme>(name, "displayName", name, "textureName", name, "pixelsPerUnit", 128f,
-                "previewSprites", B.Sprites(name + "_", 5), "frontArea", new Rect(-4f, 4f, 116f, 148f),
+            tiles.Add(Builder.Asset<TileTheme>(name, "displayName", name, "textureName", name, "pixelsPerUnit", 128f,
+                "previewSprites", Builder.Sprites(name + "_", 5), "frontArea", new Rect(-4f, 4f, 116f, 148f),
                 "neighbourOffset", new Vector2(120f, 152f), "layerOffset", new Vector2(-10f, 10f)));
         var ui = new List<UITheme>();
         foreach (string name in UIThemes)
-            ui.Add(B.So<UITheme>(name, "displayName", name, "textureName", name, "previewSprite", B.Sprite(name),
+            ui.Add(Builder.Asset<UITheme>(name, "displayName", name, "textureName", name, "previewSprite", Builder.Sprite(name),
                 "fontColors", new[] { Color.white, Color.black, Color.gray }, "iconColors", new[] { Color.white, Color.black }));
         var bgs = new List<BackgroundTheme>();
         for (int i = 0; i < Backgrounds.Length; i++)
-            bgs.Add(B.So<BackgroundTheme>(Backgrounds[i], "displayName", Backgrounds[i], "previewSprite", B.Sprite(Backgrounds[i]),
+            bgs.Add(Builder.Asset<BackgroundTheme>(Backgrounds[i], "displayName", Backgrounds[i], "previewSprite", Builder.Sprite(Backgrounds[i]),
                 "parallax", i == 1, "gradientEnabled", i == 2, "startColor", new Color(0.1f, 0.1f, 0.3f), "endColor", Color.black, "direction", 1f));
         var music = new List<MusicTheme>();
         for (int i = 0; i < 3; i++)
-            music.Add(B.So<MusicTheme>("music_" + i, "displayName", "music_" + i, "previewSprite", B.Sprite("music_" + i),
-                "sfxData", Sfx("music_" + i, 0.8f)));
-        return B.So<ThemeSettings>("ThemeSettings", "TileThemes", tiles.ToArray(), "UIThemes", ui.ToArray(),
+            music.Add(Builder.Asset<MusicTheme>("music_" + i, "displayName", "music_" + i, "previewSprite", Builder.Sprite("music_" + i),
+                "sfxData", SoundEffect("music_" + i, 0.8f)));
+        return Builder.Asset<ThemeSettings>("ThemeSettings", "TileThemes", tiles.ToArray(), "UIThemes", ui.ToArray(),
             "BGThemes", bgs.ToArray(), "MusicThemes", music.ToArray());
     }
 
     public static FxSettings Fx(Transform holder)
     {
-        return B.So<FxSettings>("FxSettings", "TileGlowPrefab", Prefabs.Sprite(holder, "TileGlow"),
+        return Builder.Asset<FxSettings>("FxSettings", "TileGlowPrefab", Prefabs.Sprite(holder, "TileGlow"),
             "TileRemoveFxPrefab", Prefabs.Particles(holder, "TileRemoveFx", true), "TileSpawnFxPrefab", Prefabs.Particles(holder, "TileSpawnFx"),
             "TileHintFxPrefab", Prefabs.Particles(holder, "TileHintFx"), "TileTrailFxPrefab", Prefabs.Particles(holder, "TileTrailFx"),
             "TileLastRemovedFxPrefab", Prefabs.Particles(holder, "TileLastRemovedFx", true), "VictoryFxPrefab", Prefabs.Particles(holder, "VictoryFx"));
@@ -62,13 +62,13 @@ public static class GameData
 
     public static SocialSettings Social()
     {
-        string[] categories = new string[13];
+        string[] categories = new string[ResourceManager.CATEGORY_COUNT - 1];
         for (int i = 0; i < categories.Length; i++)
             categories[i] = "com.example.mahjong.category" + (i + 1).ToString("00");
         var ranked = new List<RankedStackData>();
         foreach (int stack in new[] { 0, 5, 12, 50, 150 })
-            ranked.Add(B.Set(new RankedStackData(), "stackIndex", stack, "androidleaderboardID", "lb_stack_" + stack, "iOSleaderboardID", "lb_stack_" + stack));
-        return B.So<SocialSettings>("SocialSettings", "stacksStartedBetweenRaters", 5, "adPlacementUnlockStack", "rewardedVideo",
+            ranked.Add(Builder.Set(new RankedStackData(), "stackIndex", stack, "androidleaderboardID", "lb_stack_" + stack, "iOSleaderboardID", "lb_stack_" + stack));
+        return Builder.Asset<SocialSettings>("SocialSettings", "stacksStartedBetweenRaters", 5, "adPlacementUnlockStack", "rewardedVideo",
             "adPlacementAutomatic", "video", "stacksStartedBetweenAds", 3, "stacksStartedBeforeFirstAd", 3, "stacksStartedBeforeFirstRater", 3,
             "unlockAllProductID", "com.example.mahjong.unlockall", "removeAdsProductID", "com.example.mahjong.removeads",
             "unlockCategoryProductID", categories,
@@ -79,12 +79,12 @@ public static class GameData
 
     public static GameSettings Game()
     {
-        return B.So<GameSettings>("GameSettings", "IsDemo", false, "SimulateNoConnection", false);
+        return Builder.Asset<GameSettings>("GameSettings", "IsDemo", false, "SimulateNoConnection", false);
     }
 
     public static ProgressionSettings Progression()
     {
-        return B.So<ProgressionSettings>("ProgressionSettings", "SolveStackString", "{locsheet:summaryXPRewardStack}",
+        return Builder.Asset<ProgressionSettings>("ProgressionSettings", "SolveStackString", "{locsheet:summaryXPRewardStack}",
             "FirstSolveString", "{locsheet:summaryXPRewardFirstSolve}", "AchievementString", "{locsheet:summaryXPRewardAchievement}",
             "ChallengeString", "{locsheet:summaryXPRewardChallenge}", "NoHintsUsedString", "{locsheet:summaryXPRewardNoHints}");
     }
@@ -94,9 +94,9 @@ public static class GameData
         var list = new List<Achievement>();
         void Add(PlayerStatType stat, AchievementType type, params int[] targets)
         {
-            list.Add(B.So<Achievement>("ach" + stat, "ID", "ach" + stat, "DisplayName", "{locsheet:achievementName" + stat + "}",
+            list.Add(Builder.Asset<Achievement>("ach" + stat, "ID", "ach" + stat, "DisplayName", "{locsheet:achievementName" + stat + "}",
                 "Descritpion", "{locsheet:achievementDesc" + stat + "}", "Type", type, "StatType", stat, "TargetValues", targets,
-                "Sprites", B.Sprites("achievement_" + stat + "_", targets.Length)));
+                "Sprites", Builder.Sprites("achievement_" + stat + "_", targets.Length)));
         }
         Add(PlayerStatType.TotalSolvedStacks, AchievementType.StatGreaterOrEqual, 1, 10, 50, 200);
         Add(PlayerStatType.SolvedUniqueStacks, AchievementType.StatGreaterOrEqual, 5, 25, 100);
@@ -108,7 +108,7 @@ public static class GameData
         string[] levels = new string[5];
         for (int i = 0; i < levels.Length; i++)
             levels[i] = "{locsheet:achievementLevel" + i + "}";
-        return B.So<AchievementSettings>("AchievementSettings", "LevelTexts", levels, "Achievements", list.ToArray());
+        return Builder.Asset<AchievementSettings>("AchievementSettings", "LevelTexts", levels, "Achievements", list.ToArray());
     }
 
     // 14 categories over stacks 0 to 1200: 11, 90, then eleven of 92 and a last one of 88.
@@ -121,6 +121,6 @@ public static class GameData
             starts.Add(starts[i - 1] + counts[i - 1]);
             counts.Add(i < ResourceManager.CATEGORY_COUNT - 1 ? 92 : ResourceManager.STACK_COUNT - starts[i]);
         }
-        return B.So<CategorySettings>("CategorySettings", "CategoryCounts", counts, "CategoryStartIndexes", starts);
+        return Builder.Asset<CategorySettings>("CategorySettings", "CategoryCounts", counts, "CategoryStartIndexes", starts);
     }
 }

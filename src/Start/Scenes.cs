@@ -10,14 +10,14 @@ public static class Scenes
 
     private static Transform Canvas(string name)
     {
-        GameObject go = B.Ui(name, null, 1920f, 1080f);
+        GameObject go = Builder.Ui(name, null, 1920f, 1080f);
         go.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
         return go.transform;
     }
 
     private static Camera Camera(string name, float size, int depth)
     {
-        Camera camera = B.Add<Camera>(name);
+        Camera camera = Builder.Add<Camera>(name);
         camera.orthographic = true;
         camera.orthographicSize = size;
         camera.depth = depth;
@@ -28,11 +28,11 @@ public static class Scenes
     // The persistent audio player with the menu and game music and the button sounds.
     public static void Audio()
     {
-        AudioPlayer audio = B.Add<AudioPlayer>("AudioPlayer");
+        AudioPlayer audio = Builder.Add<AudioPlayer>("AudioPlayer");
         var music = new System.Collections.Generic.List<AudioClip>();
         for (int i = 0; i < 3; i++)
             music.Add(Resources.Load<AudioClip>("Audio/ingame_" + i));
-        B.Set(audio, "mainMenuMusic", Resources.Load<AudioClip>("Audio/menu"), "inGameMusic", music,
+        Builder.Set(audio, "mainMenuMusic", Resources.Load<AudioClip>("Audio/menu"), "inGameMusic", music,
             "sfxButtonPress", GameData.SFX.UIButtonPressed, "sfxButtonHover", GameData.SFX.UIButtonOver, "startSfxCount", 2);
     }
 
@@ -40,82 +40,82 @@ public static class Scenes
     {
         Audio();
         Transform canvas = Canvas("LoadingCanvas");
-        GameObject splash = B.Animated(B.Ui("Splash", canvas, 1920f, 1080f));
+        GameObject splash = Builder.Animated(Builder.Ui("Splash", canvas, 1920f, 1080f));
         Splash = splash.AddComponent<AnimatedUIElement>();
-        B.Text(splash.transform, "Title", "labelTitle");
-        B.Text(splash.transform, "Loading", "labelLoading");
-        B.Set(B.Add<SceneLoader>("SceneLoader"), "splash", Splash);
+        Builder.Text(splash.transform, "Title", "labelTitle");
+        Builder.Text(splash.transform, "Loading", "labelLoading");
+        Builder.Set(Builder.Add<SceneLoader>("SceneLoader"), "splash", Splash);
     }
 
     public static void MainScene()
     {
-        Transform holder = B.Holder("Prefabs");
+        Transform holder = Builder.Holder("Prefabs");
         Transform canvas = Canvas("Canvas");
 
         Camera main = Camera("Main Camera", 8f, 0);
         main.tag = "MainCamera";
         main.gameObject.AddComponent<Blur>();
         Camera background = Camera("Background Camera", 8f, -1);
-        B.Set(background.gameObject.AddComponent<BackgroundCamera>(), "MainCamera", main);
+        Builder.Set(background.gameObject.AddComponent<BackgroundCamera>(), "MainCamera", main);
         Camera ui = Camera("UI Camera", 5.4f, 1);
         canvas.GetComponent<Canvas>().worldCamera = ui;
 
-        GameObject snapshot = B.Ui("BackgroundSnapshot", canvas, 1920f, 1080f);
+        GameObject snapshot = Builder.Ui("BackgroundSnapshot", canvas, 1920f, 1080f);
         snapshot.AddComponent<CanvasGroup>();
         BackgroundSnapshot backgroundSnapshot = snapshot.AddComponent<BackgroundSnapshot>();
-        B.Set(backgroundSnapshot, "previousImage", B.Ui<RawImage>("Previous", snapshot.transform, 1920f, 1080f),
-            "currentImage", B.Ui<RawImage>("Current", snapshot.transform, 1920f, 1080f));
+        Builder.Set(backgroundSnapshot, "previousImage", Builder.Ui<RawImage>("Previous", snapshot.transform, 1920f, 1080f),
+            "currentImage", Builder.Ui<RawImage>("Current", snapshot.transform, 1920f, 1080f));
 
-        CameraScript cameraScript = B.Add<CameraScript>("CameraScript");
-        B.Set(cameraScript, "MainCamera", main, "BackgroundCamera", background, "UICamera", ui, "BackgroundSnapshot", backgroundSnapshot);
+        CameraScript cameraScript = Builder.Add<CameraScript>("CameraScript");
+        Builder.Set(cameraScript, "MainCamera", main, "BackgroundCamera", background, "UICamera", ui, "BackgroundSnapshot", backgroundSnapshot);
 
         SocialSettings social = GameData.Social();
-        B.Set(B.Add<GameManager>("GameManager"), "CameraScript", cameraScript, "gameSettings", GameData.Game(), "socialSettings", social);
-        B.Set(B.Add<AchievementManager>("AchievementManager"), "settings", GameData.Achievements());
-        B.Set(B.Add<ResourceManager>("ResourceManager"), "stackCategoriesFile", Resources.Load<TextAsset>("DataFilesList"),
+        Builder.Set(Builder.Add<GameManager>("GameManager"), "CameraScript", cameraScript, "gameSettings", GameData.Game(), "socialSettings", social);
+        Builder.Set(Builder.Add<AchievementManager>("AchievementManager"), "settings", GameData.Achievements());
+        Builder.Set(Builder.Add<ResourceManager>("ResourceManager"), "stackCategoriesFile", Resources.Load<TextAsset>("DataFilesList"),
             "categorySettings", GameData.Categories(), "SFXSettings", GameData.SFX);
-        B.Add<SaveManager>("SaveManager");
-        B.Set(B.Add<ProgressionManager>("ProgressionManager"), "progressionSettings", GameData.Progression());
-        RankedManager ranked = B.Set(B.Add<RankedManager>("RankedManager"), "socialSettings", social);
-        B.Set(B.Add<ThemeManager>("ThemeManager"), "ThemeSettings", GameData.Themes(), "GradientMaterial", new Material((Shader)null) { name = "Gradient" });
-        B.Add<AnalyticsManager>("AnalyticsManager");
-        B.Add<IAPManager>("IAPManager");
-        B.Add<UnityAdsManager>("UnityAdsManager");
-        B.Set(B.Add<EffectManager>("EffectManager"), "fxSettings", GameData.Fx(holder), "uiRoot", canvas);
+        Builder.Add<SaveManager>("SaveManager");
+        Builder.Set(Builder.Add<ProgressionManager>("ProgressionManager"), "progressionSettings", GameData.Progression());
+        RankedManager ranked = Builder.Set(Builder.Add<RankedManager>("RankedManager"), "socialSettings", social);
+        Builder.Set(Builder.Add<ThemeManager>("ThemeManager"), "ThemeSettings", GameData.Themes(), "GradientMaterial", new Material((Shader)null) { name = "Gradient" });
+        Builder.Add<AnalyticsManager>("AnalyticsManager");
+        Builder.Add<IAPManager>("IAPManager");
+        Builder.Add<UnityAdsManager>("UnityAdsManager");
+        Builder.Set(Builder.Add<EffectManager>("EffectManager"), "fxSettings", GameData.Fx(holder), "uiRoot", canvas);
 
-        StackPreview preview = B.Add<StackPreview>("StackPreview");
+        StackPreview preview = Builder.Add<StackPreview>("StackPreview");
         preview.transform.position = new Vector3(1000f, 0f, 0f);
-        Camera previewCamera = B.Add<Camera>("PreviewCamera", preview.transform);
+        Camera previewCamera = Builder.Add<Camera>("PreviewCamera", preview.transform);
         previewCamera.orthographic = true;
         preview.previewTilePrefab = Prefabs.PreviewTile(holder);
         preview.tileSize = new Vector2(0.94f, 1.19f);
         preview.layerOffset = new Vector2(-0.08f, 0.08f);
 
-        B.Add<EventSystem>("EventSystem");
+        Builder.Add<EventSystem>("EventSystem");
 
         UIScreen[] screens = Screens.Build(canvas, holder, cameraScript, ranked);
-        B.Set(B.Add<ScreenManager>("ScreenManager"), "startUpScreenIndex", -1, "screens", screens);
+        Builder.Set(Builder.Add<ScreenManager>("ScreenManager"), "startUpScreenIndex", -1, "screens", screens);
     }
 
     public static void StackScene()
     {
-        Transform holder = B.Holder("Prefabs");
-        B.Set(B.Add<Stack>("Stack"), "tilePrefab", Prefabs.Tile(holder));
-        BoardManager board = B.Add<BoardManager>("BoardManager");
+        Transform holder = Builder.Holder("Prefabs");
+        Builder.Set(Builder.Add<Stack>("Stack"), "tilePrefab", Prefabs.Tile(holder));
+        BoardManager board = Builder.Add<BoardManager>("BoardManager");
         board.TileHoverPrefab = Prefabs.Sprite(holder, "TileHover");
         board.TileSelectionPrefab = Prefabs.Selection(holder);
 
-        TilePointer pointer = B.Add<TilePointer>("TilePointer");
-        GameObject selector = B.Add<SpriteRenderer>("PointerSelector").gameObject;
-        B.Set(pointer, "selectorObject", selector);
-        B.Set(B.Add<BoardInputManager>("BoardInputManager"), "tilePointer", pointer, "targetObject", selector);
+        TilePointer pointer = Builder.Add<TilePointer>("TilePointer");
+        GameObject selector = Builder.Add<SpriteRenderer>("PointerSelector").gameObject;
+        Builder.Set(pointer, "selectorObject", selector);
+        Builder.Set(Builder.Add<BoardInputManager>("BoardInputManager"), "tilePointer", pointer, "targetObject", selector);
 
-        GameObject background = B.Go("Background");
+        GameObject background = Builder.Go("Background");
         background.transform.position = new Vector3(0f, 0f, 20f);
-        Transform front = B.Go("FrontPoint", background.transform).transform;
+        Transform front = Builder.Go("FrontPoint", background.transform).transform;
         foreach (string layer in new[] { "NearLayer", "FarLayer" })
-            B.Add<SkinnedMeshRenderer>(layer, front).material = new Material((Shader)null) { name = layer };
-        MeshRenderer flat = B.Add<MeshRenderer>("StaticBackground", background.transform);
+            Builder.Add<SkinnedMeshRenderer>(layer, front).material = new Material((Shader)null) { name = layer };
+        MeshRenderer flat = Builder.Add<MeshRenderer>("StaticBackground", background.transform);
         flat.material = new Material((Shader)null) { name = "Background" };
         Paralax paralax = background.AddComponent<Paralax>();
         paralax.frontPoint = front;

@@ -13,10 +13,10 @@ namespace UnityEngine.Host
             GameObject source = original as GameObject ?? (original as Component)?.go;
             if (source == null)
             {
-                var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+                var assetMap = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                map0[original] = copy;
-                Serialization.CopyFields(original, copy, map0);
+                assetMap[original] = copy;
+                Serialization.CopyFields(original, copy, assetMap);
                 copy.name = original.name + "(Clone)";
                 return copy;
             }

@@ -159,7 +159,7 @@ namespace UnityEngine.Host
             Frames(1);
         }
 
-        // Extra: press at one pixel, move to another over 10 frames holding the left button, release.
+        // Presses at one pixel, moves to another over 10 frames holding the left button, releases.
         private static void Drag(float[] p)
         {
             InputState.MousePosition = new Vector3(p[0], p[1], 0f);
