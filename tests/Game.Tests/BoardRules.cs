@@ -15,7 +15,7 @@ public class BoardRules
     [Fact]
     public void FreeTile_ATileAboveBlocksUntilRemoved()
     {
-        var tile = Bare(G.Deal(0)[0]);
+        var tile = Bare(Fixture.Deal(0)[0]);
         var above = new TileData(new Vector3(1, 0, 1));
         tile.data.topNeighbours.Add(above);
         Assert.False(tile.isSelectable);
@@ -26,7 +26,7 @@ public class BoardRules
     [Fact]
     public void FreeTile_NeedsTheLeftOrTheRightSideOpen()
     {
-        var tile = Bare(G.Deal(0)[0]);
+        var tile = Bare(Fixture.Deal(0)[0]);
         var left = new TileData(new Vector3(-2, 0, 0));
         var right = new TileData(new Vector3(2, 0, 0));
         tile.data.leftNeighbours.Add(left);
@@ -42,7 +42,7 @@ public class BoardRules
     [Fact]
     public void FreeTile_DealtNeighboursFollowTheLayout()
     {
-        var tiles = G.Deal(-1);
+        var tiles = Fixture.Deal(-1);
         var pos = tiles.Select(t => t.data.position).ToList();
         foreach (var t in tiles)
         {
@@ -58,7 +58,7 @@ public class BoardRules
     [Fact]
     public void Pair_SameIdOnly()
     {
-        var tiles = G.Deal(0);
+        var tiles = Fixture.Deal(0);
         var a = Bare(tiles[0], 7);
         var b = Bare(tiles[1], 7);
         Assert.True(a.IsPairWith(b));
@@ -70,7 +70,7 @@ public class BoardRules
     [Fact]
     public void Pair_AnyTwoSeasons()
     {
-        var tiles = G.Deal(0);
+        var tiles = Fixture.Deal(0);
         var a = Bare(tiles[0], 34);
         var b = Bare(tiles[1], 37);
         Assert.True(a.IsPairWith(b));
@@ -83,16 +83,16 @@ public class BoardRules
     [Fact]
     public void Pair_AnyTwoFlowers()
     {
-        var tiles = G.Deal(0);
+        var tiles = Fixture.Deal(0);
         Assert.True(Bare(tiles[0], 38).IsPairWith(Bare(tiles[1], 41)));
     }
 
     [Fact]
     public void Deal_LeavesTheStackSolvable()
     {
-        var tiles = G.Deal(-1);
+        var tiles = Fixture.Deal(-1);
         Assert.Equal(ResourceManager.Instance.GetStackTileCount(GameManager.Instance.CurrentStack), tiles.Count);
-        var plan = G.Plan(tiles);
+        var plan = Fixture.Plan(tiles);
         Assert.NotNull(plan);
         Assert.Equal(tiles.Count / 2, plan.Count);
     }
@@ -100,7 +100,7 @@ public class BoardRules
     [Fact]
     public void Hint_CyclesThroughEveryPairThenStartsOver()
     {
-        G.Deal(-1);
+        Fixture.Deal(-1);
         var stack = Stack.Instance;
         var groups = stack.Pairs.ToList();
         int steps = groups.Sum(g => g.Length - 1);
@@ -122,10 +122,10 @@ public class BoardRules
     [Fact]
     public void Undo_ReturnsTheLastPairFirst()
     {
-        G.Deal(0);
+        Fixture.Deal(0);
         var stack = Stack.Instance;
-        var first = G.TakePair();
-        var second = G.TakePair();
+        var first = Fixture.TakePair();
+        var second = Fixture.TakePair();
         int onBoard = stack.Tiles.Count;
 
         stack.Undo();
@@ -143,24 +143,24 @@ public class BoardRules
     [Fact]
     public void Shuffle_KeepsRemovedTilesRemovedAndTheIdsOnBoard()
     {
-        G.Deal(-1);
+        Fixture.Deal(-1);
         var stack = Stack.Instance;
-        var removed = G.TakePair();
+        var removed = Fixture.TakePair();
         var ids = stack.Tiles.Select(t => t.ID).OrderBy(i => i).ToList();
 
         BoardManager.Instance.Shuffle();
-        G.WaitReady();
+        Fixture.WaitReady();
 
         Assert.Equal(ids, stack.Tiles.Select(t => t.ID).OrderBy(i => i).ToList());
         Assert.Equal(2, stack.RemovedTiles.Count);
         Assert.All(removed, t => Assert.True(t.data.isRemoved && !t.gameObject.activeSelf && stack.RemovedTiles.Contains(t) && !stack.Tiles.Contains(t)));
-        Assert.NotNull(G.Plan(stack.Tiles));
+        Assert.NotNull(Fixture.Plan(stack.Tiles));
     }
 
     [Fact]
     public void Moves_CountedByIdAndFamily_NoneLeftShowsThePanel()
     {
-        G.Deal(-1);
+        Fixture.Deal(-1);
         var stack = Stack.Instance;
         var free = stack.Tiles.Where(t => t.isSelectable).ToList();
         Assert.True(free.Count >= 6 && free.Count <= 34, "free tiles: " + free.Count);
@@ -181,6 +181,6 @@ public class BoardRules
         Assert.Equal(0, stack.PossibleMovesCount);
         Assert.Empty(stack.Pairs);
         Assert.Equal(stuck + 1, SaveManager.Instance.PlayerStats[PlayerStatType.NoMoreMovesCount]);
-        Assert.True(G.Field<MS.UIDelayedActivator>(ScreenManager.GetScreen<HUDScreen>(), "noMoreMovesObject").gameObject.activeSelf);
+        Assert.True(Fixture.Field<MS.UIDelayedActivator>(ScreenManager.GetScreen<HUDScreen>(), "noMoreMovesObject").gameObject.activeSelf);
     }
 }

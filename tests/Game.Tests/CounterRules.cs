@@ -9,7 +9,7 @@ public class CounterRules
     [Fact]
     public void Ads_DueByGamesStarted_UntilRemoved()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var save = SaveManager.Instance;
         var social = GameManager.Instance.SocialSettings;
         int first = social.StacksStartedBeforeFirstAd, between = social.StacksStartedBetweenAds;
@@ -32,7 +32,7 @@ public class CounterRules
     [Fact]
     public void Rater_DueByGamesPlayed_UntilRatedOrNever()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var save = SaveManager.Instance;
         var social = GameManager.Instance.SocialSettings;
         int first = social.StacksStartedBeforeFirstRater, between = social.StacksStartedBetweenRaters;
@@ -54,7 +54,7 @@ public class CounterRules
 
     static PlayerStatsData DailyPlayedToday(int daysSinceLast, int inARow, int best)
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var stats = SaveManager.Instance.PlayerStats;
         stats.LastDailyTime = DateTime.Today.AddDays(-daysSinceLast);
         stats.SetValue(PlayerStatType.DailyChallengesInARow, inARow);
@@ -90,9 +90,9 @@ public class CounterRules
     [Fact]
     public void Daily_SolvedFromTheStackListCountsTheDayOnce()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         GameManager.Instance.StartStack(RankedManager.Instance.GetDailyStack());
-        G.WaitReady();
+        Fixture.WaitReady();
         Assert.True(GameManager.Instance.IsDaily);
         BoardManager.Instance.UpdateStats();
         BoardManager.Instance.UpdateStats();
@@ -103,33 +103,33 @@ public class CounterRules
     [Fact]
     public void TimesPlayed_CountedAtTheFirstMoveOfAGameLeftUnfinished()
     {
-        G.Deal(-1);
+        Fixture.Deal(-1);
         int stack = GameManager.Instance.CurrentStack;
-        G.TakePair();
-        G.TakePair();
+        Fixture.TakePair();
+        Fixture.TakePair();
         GameManager.Instance.StartStack(stack);
-        G.WaitReady();
-        Assert.Equal(1, G.Stats(stack).TimesPlayed);
+        Fixture.WaitReady();
+        Assert.Equal(1, Fixture.Stats(stack).TimesPlayed);
     }
 
     [Fact]
     public void TimesPlayed_AContinuedGameCountedOnceAcrossARestart()
     {
-        G.BootReturning();
-        G.Play();
-        G.TakePair();
+        Fixture.BootReturning();
+        Fixture.Play();
+        Fixture.TakePair();
         int played = SaveManager.Instance.PlayerStats[PlayerStatType.TotalTimesPlayed];
-        G.Restart();
-        G.Play("click MenuScreen/Continue");
-        G.TakePair();
+        Fixture.Restart();
+        Fixture.Play("click MenuScreen/Continue");
+        Fixture.TakePair();
         Assert.Equal(played, SaveManager.Instance.PlayerStats[PlayerStatType.TotalTimesPlayed]);
-        Assert.Equal(1, G.Stats(GameManager.Instance.CurrentStack).TimesPlayed);
+        Assert.Equal(1, Fixture.Stats(GameManager.Instance.CurrentStack).TimesPlayed);
     }
 
     [Fact]
     public void Demo_FiveGamesThenLocked()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var settings = ScriptableObject.CreateInstance<GameSettings>();
         Engine.SetField(GameManager.Instance, "gameSettings", settings);
         var save = SaveManager.Instance;

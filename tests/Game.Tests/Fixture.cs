@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>The one shared fixture: boots the program in a fresh folder, types commands, finds tiles to click.</summary>
-public static class G
+public static class Fixture
 {
     public static string Folder { get; private set; }
 

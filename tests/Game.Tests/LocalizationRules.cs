@@ -35,16 +35,16 @@ public class LocalizationRules
         Assert.Equal(new[] { "m", "x" }, rows[1]);
     }
 
-    static void English()
+    static void BootInEnglish()
     {
-        G.Boot();
+        Fixture.Boot();
         SheetManager.CurrentLanguage = Language.English;
     }
 
     [Fact]
     public void Sheet_ReferenceReadsTheCurrentLanguage()
     {
-        English();
+        BootInEnglish();
         Assert.Equal("Level Beginner", SheetManager.GetTextFromReference("Level {locsheet:categoryName01}"));
         Assert.Equal("Beginner", SheetManager.GetTextFromReference("@locsheet:categoryName01"));
         SheetManager.CurrentLanguage = Language.French;
@@ -54,7 +54,7 @@ public class LocalizationRules
     [Fact]
     public void Sheet_InsertsValuesInOrder()
     {
-        English();
+        BootInEnglish();
         Assert.Equal("Penalty: +5 s", SheetManager.GetTextFromReference("{locsheet:popupPenalty}", "5"));
         Assert.Equal("12 of 144", SheetManager.InsertVariables("%d of %d", "12", "144"));
     }
@@ -62,7 +62,7 @@ public class LocalizationRules
     [Fact]
     public void Sheet_MissingKeyShowsItsName()
     {
-        English();
+        BootInEnglish();
         Assert.Equal("{noSuchKey}", SheetManager.GetTextFromReference("{locsheet:noSuchKey}"));
         Assert.Equal("Beginner {noSuchKey}", SheetManager.ReplaceText("{categoryName01} {noSuchKey}", "locsheet.csv"));
     }

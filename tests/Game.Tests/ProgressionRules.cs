@@ -8,7 +8,7 @@ public class ProgressionRules
     [Fact]
     public void Reward_EachTypeGivesItsOwnSetting()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var pm = ProgressionManager.Instance;
         var defaults = ScriptableObject.CreateInstance<ProgressionSettings>();
         Assert.Equal(defaults.SolveStackReward, pm.GetRewardValue(RewardType.SolveStack));
@@ -21,7 +21,7 @@ public class ProgressionRules
     [Fact]
     public void Reward_AddsExperienceQueuesAndReadsWithItsValue()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var pm = ProgressionManager.Instance;
         int exp = pm.CurrentExpValue;
         pm.ProcessReward(RewardType.FirstSolve);
@@ -37,7 +37,7 @@ public class ProgressionRules
     [Fact]
     public void Level_FollowsExperience()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var pm = ProgressionManager.Instance;
         var stats = SaveManager.Instance.PlayerStats;
         int per = pm.ExpPerlevel;
@@ -62,7 +62,7 @@ public class ProgressionRules
     [Fact]
     public void Achievement_EachLevelReachedOnce()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var a = TwoLevelAchievement();
         var stats = SaveManager.Instance.PlayerStats;
         var queue = AchievementManager.Instance.CompletedQueue;
@@ -85,11 +85,11 @@ public class ProgressionRules
     [Fact]
     public void Achievement_TwoLevelsAtOnceBothCount_AndNotAgainAfterARestart()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var a = TwoLevelAchievement();
         SaveManager.Instance.PlayerStats.SetValue(a.StatType, a.TargetValues[1]);
         Assert.Equal(2, AchievementManager.Instance.CompletedQueue.Count(x => x == a));
-        G.Restart();
+        Fixture.Restart();
 
         a = AchievementManager.Instance.Achievements.First(x => x.ID == a.ID);
         Assert.Equal(1, a.Achieved);

@@ -12,21 +12,21 @@ public class PurchaseRules
     static bool CategoryOpen(int category)
     {
         var rm = ResourceManager.Instance;
-        return Enumerable.Range(rm.GetCategoryStartIndex(category), rm.GetCategorySize(category)).All(i => G.Stats(i).Unlocked);
+        return Enumerable.Range(rm.GetCategoryStartIndex(category), rm.GetCategorySize(category)).All(i => Fixture.Stats(i).Unlocked);
     }
 
     static bool ErrorShown()
     {
         var dialog = ScreenManager.GetScreen<DialogPopupScreen>();
-        return dialog.IsVisible && G.Field<UnityEngine.UI.Text>(dialog, "contentText").text == "The purchase could not be completed.";
+        return dialog.IsVisible && Fixture.Field<UnityEngine.UI.Text>(dialog, "contentText").text == "The purchase could not be completed.";
     }
 
     [Fact]
     public void Purchase_UnpaidUnlocksNothingAndSaysSo()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         IAPManager.Instance.PurchaseCategory(2, null);
-        G.Run("frames 3");
+        Fixture.Run("frames 3");
         Assert.False(CategoryOpen(2));
         Assert.False(SaveManager.Instance.IsCategoryUnlocked(2));
         Assert.True(ErrorShown());
@@ -35,11 +35,11 @@ public class PurchaseRules
     [Fact]
     public void Purchase_ApprovedCategoryUnlocksThatCategoryOnly()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         bool called = false;
         UnityPurchasing.ApproveNextPurchase = true;
         IAPManager.Instance.PurchaseCategory(2, () => called = true);
-        G.Run("frames 3");
+        Fixture.Run("frames 3");
         Assert.True(called);
         Assert.True(CategoryOpen(2));
         Assert.False(CategoryOpen(1));
@@ -52,8 +52,8 @@ public class PurchaseRules
     [Fact]
     public void Purchase_ReceiptTheStoreDidNotSignIsRefused()
     {
-        G.BootReturning();
-        var controller = G.Field<IStoreController>(IAPManager.Instance, "controller");
+        Fixture.BootReturning();
+        var controller = Fixture.Field<IStoreController>(IAPManager.Instance, "controller");
         var product = controller.products.WithID(GameManager.Instance.SocialSettings.UnlockAllProductID);
         var payload = JsonSerializer.SerializeToUtf8Bytes(new
         {
@@ -74,7 +74,7 @@ public class PurchaseRules
         var args = (PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { product }, null);
 
         IAPManager.Instance.ProcessPurchase(args);
-        G.Run("frames 3");
+        Fixture.Run("frames 3");
         Assert.False(SaveManager.Instance.SavedGame.UnlockedAll);
         Assert.False(CategoryOpen(1));
         Assert.True(ErrorShown());

@@ -8,49 +8,49 @@ public class SaveRules
     [Fact]
     public void Save_GameRestoredTileForTile()
     {
-        G.Deal(-1);
-        G.TakePair();
-        G.TakePair();
-        string before = G.BoardText();
+        Fixture.Deal(-1);
+        Fixture.TakePair();
+        Fixture.TakePair();
+        string before = Fixture.BoardText();
         Assert.Equal(4, Stack.Instance.RemovedTiles.Count);
 
         SaveManager.Instance.CreateStackData();
         SaveManager.Instance.LoadStackData();
         GameManager.Instance.RestoreGame();
-        G.WaitReady();
+        Fixture.WaitReady();
 
-        Assert.Equal(before, G.BoardText());
+        Assert.Equal(before, Fixture.BoardText());
     }
 
     [Fact]
     public void Save_UnlockedCategoryAndRankedFlagsSurviveARestart()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         SaveManager.Instance.UnlockCategory(2);
-        G.Restart();
+        Fixture.Restart();
 
         var rm = ResourceManager.Instance;
         int start = rm.GetCategoryStartIndex(2);
-        Assert.All(Enumerable.Range(start, rm.GetCategorySize(2)), i => Assert.True(G.Stats(i).Unlocked));
-        Assert.False(G.Stats(rm.GetCategoryStartIndex(3)).Unlocked);
+        Assert.All(Enumerable.Range(start, rm.GetCategorySize(2)), i => Assert.True(Fixture.Stats(i).Unlocked));
+        Assert.False(Fixture.Stats(rm.GetCategoryStartIndex(3)).Unlocked);
         Assert.True(SaveManager.Instance.IsCategoryUnlocked(2));
         Assert.False(SaveManager.Instance.IsCategoryUnlocked(3));
         var ranked = RankedManager.Instance.SocialSettings.RankedStacks;
         Assert.NotEmpty(ranked);
-        Assert.All(ranked, r => Assert.True(G.Stats(r.StackIndex).Ranked));
-        Assert.False(G.Stats(Enumerable.Range(0, 1201).First(i => ranked.All(r => r.StackIndex != i))).Ranked);
+        Assert.All(ranked, r => Assert.True(Fixture.Stats(r.StackIndex).Ranked));
+        Assert.False(Fixture.Stats(Enumerable.Range(0, ResourceManager.STACK_COUNT).First(i => ranked.All(r => r.StackIndex != i))).Ranked);
     }
 
     [Fact]
     public void Save_SettingsAndStatsAppliedAtTheNextStart()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         ThemeManager.Instance.ChangeTileTheme(1);
         GameManager.Instance.ChangeLanguage(Language.German);
         var yesterday = System.DateTime.Today.AddDays(-1);
         SaveManager.Instance.PlayerStats.LastDailyTime = yesterday;
         SaveManager.Instance.PlayerStats.SetValue(PlayerStatType.DailyChallengesInARow, 4);
-        G.Restart();
+        Fixture.Restart();
 
         Assert.Equal(1, ThemeManager.Instance.TileThemeIndex);
         Assert.Equal(Language.German, SheetManager.CurrentLanguage);
@@ -61,9 +61,9 @@ public class SaveRules
     [Fact]
     public void Save_SensitivityKeptWhenAnotherSettingChanges()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         float sensitivity = SaveManager.Instance.SavedGame.Settings.Sensitivity;
-        G.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/MusicVolume 4", "click SettingsScreen/Ok", "wait 1");
+        Fixture.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/MusicVolume 4", "click SettingsScreen/Ok", "wait 1");
         Assert.Equal(0.4f, SaveManager.Instance.SavedGame.Settings.BGMVolume, 4);
         Assert.Equal(sensitivity, SaveManager.Instance.SavedGame.Settings.Sensitivity, 4);
     }
@@ -71,12 +71,12 @@ public class SaveRules
     [Fact]
     public void Save_OfAnotherVersionIsDiscarded()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         SaveManager.Instance.PlayerStats.SetValue(PlayerStatType.Experience, 40);
         SaveManager.Instance.SaveData();
         PlayerPrefs.SetInt("SaveVersion", SaveGameData.Version - 1);
         PlayerPrefs.Save();
-        G.Boot(G.Folder);
+        Fixture.Boot(Fixture.Folder);
 
         Assert.Equal(0, SaveManager.Instance.PlayerStats[PlayerStatType.Experience]);
         Assert.Equal(0, SaveManager.Instance.PlayerStats[PlayerStatType.TotalSolvedStacks]);

@@ -11,7 +11,7 @@ public class StackRules
     [Fact]
     public void Categories_CoverEveryStackOnceInOrder()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var rm = ResourceManager.Instance;
         Assert.Equal(ResourceManager.STACK_COUNT, rm.GetCategorySize(-1));
         Assert.Equal(0, rm.GetCategoryStartIndex(-1));
@@ -33,7 +33,7 @@ public class StackRules
     [Fact]
     public void Categories_SizeStopsAtTheLastStack()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         var settings = ScriptableObject.CreateInstance<CategorySettings>();
         settings.CategoryCounts = new List<int> { 600, 700 };
         settings.CategoryStartIndexes = new List<int> { 0, 600 };
@@ -45,19 +45,19 @@ public class StackRules
 
     static StackSelectionScreen StackScreen()
     {
-        G.BootReturning();
-        G.SetStats(0, s => { s.TimesFinished = 1; s.Favourite = true; s.TimesPlayed = 3; return s; });
-        G.SetStats(1, s => { s.TimesFinished = 2; s.TimesPlayed = 5; return s; });
-        G.SetStats(2, s => { s.Favourite = true; s.TimesPlayed = 1; return s; });
+        Fixture.BootReturning();
+        Fixture.SetStats(0, s => { s.TimesFinished = 1; s.Favourite = true; s.TimesPlayed = 3; return s; });
+        Fixture.SetStats(1, s => { s.TimesFinished = 2; s.TimesPlayed = 5; return s; });
+        Fixture.SetStats(2, s => { s.Favourite = true; s.TimesPlayed = 1; return s; });
         ScreenManager.ShowScreen<StackSelectionScreen>();
-        G.Run("wait 0.5");
+        Fixture.Run("wait 0.5");
         return ScreenManager.GetScreen<StackSelectionScreen>();
     }
 
     static List<int> Filtered(StackSelectionScreen screen, int category, params string[] toggles)
     {
         foreach (var name in new[] { "filterCompletedToggle", "filterUncompletedToggle", "filterFavourites", "filterRankedToggle", "filterUnlockedToggle" })
-            G.Field<Toggle>(screen, name).isOn = toggles.Contains(name);
+            Fixture.Field<Toggle>(screen, name).isOn = toggles.Contains(name);
         return screen.FilterStacks(ResourceManager.Instance.GetStacksByCategory(category)).Select(s => s.Index).ToList();
     }
 
@@ -85,12 +85,12 @@ public class StackRules
 
     static List<int> Sorted(StackSelectionScreen screen, int category, string sorter, int state)
     {
-        var toggle = G.Field<MultistateToggle>(screen, sorter);
+        var toggle = Fixture.Field<MultistateToggle>(screen, sorter);
         toggle.SetState(state);
         screen.ResetSorters(toggle);
         screen.CategoryIndex = category;
         screen.Refresh();
-        return G.Field<List<StackData>>(screen, "stacksList").Select(s => s.Index).ToList();
+        return Fixture.Field<List<StackData>>(screen, "stacksList").Select(s => s.Index).ToList();
     }
 
     [Fact]
@@ -120,15 +120,15 @@ public class StackRules
     [Fact]
     public void QuickPlay_PicksTheUnfinishedUnlockedStack_ThenAnyWhenAllAreDone()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         int size = ResourceManager.Instance.GetCategorySize(0);
         for (int i = 0; i < size; i++)
             if (i != 3)
-                G.SetStats(i, s => { s.TimesFinished = 1; return s; });
+                Fixture.SetStats(i, s => { s.TimesFinished = 1; return s; });
         GameManager.Instance.QuickPlay();
         Assert.Equal(3, GameManager.Instance.CurrentStack);
 
-        G.SetStats(3, s => { s.TimesFinished = 1; return s; });
+        Fixture.SetStats(3, s => { s.TimesFinished = 1; return s; });
         var picked = new HashSet<int>();
         for (int i = 0; i < 10; i++)
         {
@@ -141,7 +141,7 @@ public class StackRules
     [Fact]
     public void NextStack_SkipsLockedStacksAndWrapsAround()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         int last = ResourceManager.Instance.GetCategorySize(0) - 1;
         SaveManager.Instance.UnlockStack(last + 40);
         GameManager.Instance.CurrentStack = last;

@@ -5,82 +5,82 @@ using UnityEngine.Host;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>One test for each job of JOBS.md, through the start and the host's commands as a player runs them.</summary>
-public class JobTests
+/// <summary>One test for each thing a player does in the game, through the start and the host's commands as a player runs them.</summary>
+public class PlayThroughTests
 {
     static SaveManager Save { get { return SaveManager.Instance; } }
     static PlayerStatsData Stats { get { return SaveManager.Instance.PlayerStats; } }
 
     [Fact]
-    public void Job01_Start_SplashThenLanguageForANewPlayer_MenuForAReturningOne()
+    public void Start_SplashThenLanguageForANewPlayer_MenuForAReturningOne()
     {
-        G.Boot(wait: false);
-        Assert.Contains("[Splash]", G.Screen());
-        string screen = G.Run("wait 2", "screen");
+        Fixture.Boot(wait: false);
+        Assert.Contains("[Splash]", Fixture.Screen());
+        string screen = Fixture.Run("wait 2", "screen");
         Assert.DoesNotContain("[Splash]", screen);
         Assert.Contains("[LanguageScreen]", screen);
         Assert.DoesNotContain("[MenuScreen]", screen);
 
         Stats.SetValue(PlayerStatType.TotalSolvedStacks, 1);
-        G.Restart();
-        screen = G.Screen();
+        Fixture.Restart();
+        screen = Fixture.Screen();
         Assert.Contains("[MenuScreen]", screen);
         Assert.DoesNotContain("[LanguageScreen]", screen);
     }
 
     [Fact]
-    public void Job02_Tutorial_DealsStack704AndEndsOnTheMenu()
+    public void Tutorial_DealsStack704AndEndsOnTheMenu()
     {
-        G.Boot();
-        string screen = G.Run("click LanguageScreen/English", "wait 1", "screen");
+        Fixture.Boot();
+        string screen = Fixture.Run("click LanguageScreen/English", "wait 1", "screen");
         Assert.Contains("[TutorialScreen]", screen);
         Assert.Contains("[Board] stack 704", screen);
         Assert.True(GameManager.Instance.IsTutorial);
-        G.WaitReady();
+        Fixture.WaitReady();
         Assert.InRange(Stack.Instance.Tiles.Count, 2, 76);
 
-        G.Solve();
-        Assert.Contains("[CongratulationsScreen]", G.Run("wait 1", "screen"));
-        screen = G.Run("wait 4", "screen");
+        Fixture.Solve();
+        Assert.Contains("[CongratulationsScreen]", Fixture.Run("wait 1", "screen"));
+        screen = Fixture.Run("wait 4", "screen");
         Assert.Contains("[MenuScreen]", screen);
         Assert.DoesNotContain("[TutorialScreen]", screen);
         Assert.False(GameManager.Instance.IsTutorial);
     }
 
     [Fact]
-    public void Job03_Play_FreePairsGoBlockedTilesStay_KeyboardPointerSelects()
+    public void Play_FreePairsGoBlockedTilesStay_KeyboardPointerSelects()
     {
-        G.BootReturning();
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Play();
         var stack = Stack.Instance;
         int count = stack.Tiles.Count;
         var blocked = stack.Tiles.First(t => !t.isSelectable && t.data.topNeighbours.All(n => n.isRemoved));
-        G.Click(blocked);
+        Fixture.Click(blocked);
         Assert.Null(stack.SelectedTile);
 
-        var pair = G.FreePair();
-        G.Click(pair[0]);
+        var pair = Fixture.FreePair();
+        Fixture.Click(pair[0]);
         Assert.Equal(pair[0], stack.SelectedTile);
-        G.Click(pair[1]);
+        Fixture.Click(pair[1]);
         Assert.Equal(count - 2, stack.Tiles.Count);
         Assert.All(pair, t => Assert.True(t.data.isRemoved));
 
-        G.Run("hold RightArrow 10", "key Space");
+        Fixture.Run("hold RightArrow 10", "key Space");
         Assert.NotNull(stack.SelectedTile);
         Assert.True(stack.SelectedTile.isSelectable && stack.SelectedTile.isSelected);
-        string screen = G.Screen();
+        string screen = Fixture.Screen();
         Assert.Contains("Tiles: \"" + (count - 2) + "\"", screen);
         Assert.Contains("Moves: \"" + stack.PossibleMovesCount + "\"", screen);
         Assert.Contains("Timer: \"0:0", screen);
     }
 
     [Fact]
-    public void Job04_Hint_MarksAFreePairAddsFiveSecondsAndSaysSo()
+    public void Hint_MarksAFreePairAddsFiveSecondsAndSaysSo()
     {
-        G.BootReturning();
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Play();
         float timer = BoardManager.Instance.Timer;
-        string screen = G.Run("key H", "screen");
+        string screen = Fixture.Run("key H", "screen");
         var hinted = Stack.Instance.HintedTiles;
         Assert.Equal(2, hinted.Count);
         Assert.True(hinted[0].isSelectable && hinted[1].isSelectable && hinted[0].IsPairWith(hinted[1]));
@@ -91,14 +91,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_Undo_NothingToUndoThenTheLastPairReturns()
+    public void Undo_NothingToUndoThenTheLastPairReturns()
     {
-        G.BootReturning();
-        G.Play();
-        Assert.Contains("Nothing to undo", G.Run("key U", "screen"));
-        var pair = G.RemovePair();
+        Fixture.BootReturning();
+        Fixture.Play();
+        Assert.Contains("Nothing to undo", Fixture.Run("key U", "screen"));
+        var pair = Fixture.RemovePair();
         float timer = BoardManager.Instance.Timer;
-        string screen = G.Run("click GameControls/Undo", "screen");
+        string screen = Fixture.Run("click GameControls/Undo", "screen");
         Assert.All(pair, t => Assert.True(Stack.Instance.Tiles.Contains(t) && !t.data.isRemoved));
         Assert.InRange(BoardManager.Instance.Timer - timer, 10f, 10.2f);
         Assert.Contains("Penalty: +10 s", screen);
@@ -106,157 +106,157 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_Shuffle_NewIdsStillSolvableThirtySeconds()
+    public void Shuffle_NewIdsStillSolvableThirtySeconds()
     {
-        G.BootReturning();
-        G.Play();
-        G.RemovePair();
+        Fixture.BootReturning();
+        Fixture.Play();
+        Fixture.RemovePair();
         var stack = Stack.Instance;
         var ids = stack.Tiles.Select(t => t.ID).ToList();
         float timer = BoardManager.Instance.Timer;
-        string screen = G.Run("key R", "screen");
+        string screen = Fixture.Run("key R", "screen");
         Assert.InRange(BoardManager.Instance.Timer - timer, 30f, 30.2f);
         Assert.Contains("Penalty: +30 s", screen);
-        G.WaitReady();
+        Fixture.WaitReady();
         Assert.NotEqual(ids, stack.Tiles.Select(t => t.ID).ToList());
         Assert.Equal(ids.Count, stack.Tiles.Count);
-        Assert.NotNull(G.Plan(stack.Tiles));
+        Assert.NotNull(Fixture.Plan(stack.Tiles));
         Assert.Equal(1, Stats[PlayerStatType.ReshuffleCount]);
     }
 
     [Fact]
-    public void Job07_NoMoreMoves_PanelOffersShuffle()
+    public void NoMoreMoves_PanelOffersShuffle()
     {
-        G.BootReturning();
-        G.OnlyUnfinished(G.LargestOpenStack());
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.OnlyUnfinished(Fixture.LargestOpenStack());
+        Fixture.Play();
         var stack = Stack.Instance;
-        var last = G.FreePair();
-        var after = G.FreeAfter(last);
+        var last = Fixture.FreePair();
+        var after = Fixture.FreeAfter(last);
         var ids = Enumerable.Range(1, 33).Concat(new[] { 34, 38 }).ToList();
         Assert.True(after.Count <= ids.Count, after.Count + " free tiles");
         for (int i = 0; i < after.Count; i++)
             after[i].ID = ids[i];
         last[0].ID = last[1].ID = 0;
-        G.Click(last[0]);
-        G.Click(last[1]);
-        string screen = G.Run("wait 1", "screen");
+        Fixture.Click(last[0]);
+        Fixture.Click(last[1]);
+        string screen = Fixture.Run("wait 1", "screen");
         Assert.Equal(0, stack.PossibleMovesCount);
         Assert.Contains("[button] ShuffleNow \"", screen);
         Assert.Matches("ShuffleNow .*\\[can press\\]", screen);
 
-        G.Run("click NoMoreMoves/ShuffleNow");
-        G.WaitReady();
+        Fixture.Run("click NoMoreMoves/ShuffleNow");
+        Fixture.WaitReady();
         Assert.True(stack.PossibleMovesCount > 0);
-        Assert.DoesNotMatch("ShuffleNow .*\\[can press\\]", G.Run("wait 1", "screen"));
+        Assert.DoesNotMatch("ShuffleNow .*\\[can press\\]", Fixture.Run("wait 1", "screen"));
     }
 
     [Fact]
-    public void Job08_Win_ResultsStatsAndNextStack()
+    public void Win_ResultsStatsAndNextStack()
     {
-        G.BootReturning();
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Play();
         int stack = GameManager.Instance.CurrentStack;
-        G.Solve();
-        Assert.Contains("[CongratulationsScreen]", G.Run("wait 1", "screen"));
-        G.Win();
-        string screen = G.Screen();
+        Fixture.Solve();
+        Assert.Contains("[CongratulationsScreen]", Fixture.Run("wait 1", "screen"));
+        Fixture.Win();
+        string screen = Fixture.Screen();
         Assert.Contains("[VictoryScreen]", screen);
         Assert.Contains("Time: \"" + BoardManager.Instance.CompletionTimeString + "\"", screen);
         Assert.Contains("Experience: \"" + Stats[PlayerStatType.Experience] + "\"", screen);
         Assert.Contains("Stack solved: +5 XP", screen);
-        Assert.Equal(1, G.Stats(stack).TimesFinished);
-        Assert.Equal(BoardManager.Instance.CompletionTime, G.Stats(stack).BestTime);
+        Assert.Equal(1, Fixture.Stats(stack).TimesFinished);
+        Assert.Equal(BoardManager.Instance.CompletionTime, Fixture.Stats(stack).BestTime);
         Assert.Equal(2, Stats[PlayerStatType.TotalSolvedStacks]);
         Assert.False(Save.CanContinueLastGame);
 
-        G.Run("click VictoryScreen/NextStack");
-        G.WaitReady();
+        Fixture.Run("click VictoryScreen/NextStack");
+        Fixture.WaitReady();
         Assert.Equal(stack == 10 ? 0 : stack + 1, GameManager.Instance.CurrentStack);
         Assert.Equal(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);
     }
 
     [Fact]
-    public void Job09_Pause_StackFactsFavouriteAndResume()
+    public void Pause_StackFactsFavouriteAndResume()
     {
-        G.BootReturning();
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Play();
         int stack = GameManager.Instance.CurrentStack;
-        string screen = G.Run("key Escape", "wait 0.5", "screen");
+        string screen = Fixture.Run("key Escape", "wait 0.5", "screen");
         Assert.Contains("[PauseScreen]", screen);
         Assert.Contains("Stack: \"" + (stack + 1) + "\"", screen);
         Assert.Contains("BestTime: \"-:--\"", screen);
         Assert.Contains("TimesSolved: \"0\"", screen);
         Assert.Equal(0f, Time.timeScale);
 
-        screen = G.Run("click PauseScreen/AddFavourite", "screen");
-        Assert.True(G.Stats(stack).Favourite);
+        screen = Fixture.Run("click PauseScreen/AddFavourite", "screen");
+        Assert.True(Fixture.Stats(stack).Favourite);
         Assert.Contains("[button] RemoveFavourite", screen);
         Assert.DoesNotContain("[button] AddFavourite", screen);
 
-        G.Run("click PauseScreen/Resume", "wait 0.5");
+        Fixture.Run("click PauseScreen/Resume", "wait 0.5");
         Assert.Equal(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);
         Assert.Equal(1f, Time.timeScale);
-        Assert.DoesNotContain("[PauseScreen]", G.Screen());
+        Assert.DoesNotContain("[PauseScreen]", Fixture.Screen());
 
         // Paused again while the background still fades out: it fades back in whole.
-        G.Run("key Escape", "wait 0.5", "click PauseScreen/Resume", "wait 0.4", "key Escape", "wait 1");
+        Fixture.Run("key Escape", "wait 0.5", "click PauseScreen/Resume", "wait 0.4", "key Escape", "wait 1");
         Assert.Equal(GameManager.GameState.PAUSE, GameManager.Instance.CurrentGameState);
-        Assert.Equal(1f, G.Field<CanvasGroup>(CameraScript.Instance.BackgroundSnapshot, "canvasGroup").alpha);
+        Assert.Equal(1f, Fixture.Field<CanvasGroup>(CameraScript.Instance.BackgroundSnapshot, "canvasGroup").alpha);
     }
 
     [Fact]
-    public void Job10_Continue_SameBoardTimerAndToolsAfterARestart()
+    public void Continue_SameBoardTimerAndToolsAfterARestart()
     {
-        G.BootReturning();
-        G.Play();
-        G.RemovePair();
-        G.Run("key H");
-        string board = G.BoardText();
-        G.Run("key Escape", "wait 0.5", "click PauseScreen/MainMenu", "wait 1");
+        Fixture.BootReturning();
+        Fixture.Play();
+        Fixture.RemovePair();
+        Fixture.Run("key H");
+        string board = Fixture.BoardText();
+        Fixture.Run("key Escape", "wait 0.5", "click PauseScreen/MainMenu", "wait 1");
         float timer = Save.SavedStack.Time;
-        Assert.Contains("[MenuScreen]", G.Screen());
+        Assert.Contains("[MenuScreen]", Fixture.Screen());
 
-        G.Restart();
-        Assert.Contains("[button] Continue \"Continue\"", G.Screen());
-        G.Play("click MenuScreen/Continue");
-        Assert.Equal(board, G.BoardText());
+        Fixture.Restart();
+        Assert.Contains("[button] Continue \"Continue\"", Fixture.Screen());
+        Fixture.Play("click MenuScreen/Continue");
+        Assert.Equal(board, Fixture.BoardText());
         Assert.InRange(BoardManager.Instance.Timer, timer, timer + 2f);
         Assert.True(BoardManager.Instance.UsedHint);
         Assert.False(BoardManager.Instance.UsedUndo);
 
         // The saved game loaded (L) while a shuffle still deals: the board takes tiles again.
-        G.Run("key S", "key R", "frames 3", "key L");
-        G.WaitReady();
-        Assert.Equal(board, G.BoardText());
+        Fixture.Run("key S", "key R", "frames 3", "key L");
+        Fixture.WaitReady();
+        Assert.Equal(board, Fixture.BoardText());
     }
 
     [Fact]
-    public void Job11_QuickPlay_StartsAnUnfinishedUnlockedStack()
+    public void QuickPlay_StartsAnUnfinishedUnlockedStack()
     {
-        G.BootReturning();
-        G.SetStats(4, s => { s.TimesFinished = 1; return s; });
-        string screen = G.Run("click MenuScreen/QuickPlay", "wait 3", "screen");
+        Fixture.BootReturning();
+        Fixture.SetStats(4, s => { s.TimesFinished = 1; return s; });
+        string screen = Fixture.Run("click MenuScreen/QuickPlay", "wait 3", "screen");
         int stack = GameManager.Instance.CurrentStack;
-        Assert.True(G.Stats(stack).Unlocked && !G.Stats(stack).Finished);
+        Assert.True(Fixture.Stats(stack).Unlocked && !Fixture.Stats(stack).Finished);
         Assert.Equal(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);
         Assert.Contains("[HUDScreen]", screen);
         Assert.Contains("[Board] stack " + stack + ",", screen);
     }
 
     [Fact]
-    public void Job12_CategoriesAndStacks_PickOneLockedOneOpensTheAdScreen()
+    public void CategoriesAndStacks_PickOneLockedOneOpensTheAdScreen()
     {
-        G.BootReturning();
-        G.SetStats(3, s => { s.TimesFinished = 1; return s; });
-        string screen = G.Run("click MenuScreen/Stacks", "wait 1", "screen");
+        Fixture.BootReturning();
+        Fixture.SetStats(3, s => { s.TimesFinished = 1; return s; });
+        string screen = Fixture.Run("click MenuScreen/Stacks", "wait 1", "screen");
         Assert.Contains("[CategoryScreen]", screen);
         Assert.Contains("Solved: \"1/1201\"", screen);
         Assert.Contains("Solved: \"1/11\"", screen);
         Assert.Equal(15, Enumerable.Range(0, 20).Count(i => screen.Contains("Category(Clone) \"" + ResourceManager.Instance.GetCategoryName(i - 1) + "\"")));
 
         Category(0);
-        screen = G.Run("wait 1", "screen");
+        screen = Fixture.Run("wait 1", "screen");
         Assert.Contains("[StackSelectionScreen]", screen);
         Assert.Contains("\"#4\" [can press]", screen);
         Assert.Contains("\"#11\" [can press]", screen);
@@ -266,57 +266,57 @@ public class JobTests
         var element = ScreenManager.GetScreen<StackSelectionScreen>().GetComponentsInChildren<StackPreviewElement>().First(e => e.StackId == 4);
         Assert.True(element.preview.isActiveAndEnabled);
         element.transform.position += new Vector3(1000f, 0f, 0f);
-        G.Run("frames 2");
+        Fixture.Run("frames 2");
         Assert.False(element.preview.isActiveAndEnabled);
         element.transform.position -= new Vector3(1000f, 0f, 0f);
-        G.Run("wait 1");
+        Fixture.Run("wait 1");
         Assert.True(element.preview.isActiveAndEnabled);
 
-        screen = G.Run("click StackSelectionScreen/Completed", "wait 1", "screen");
+        screen = Fixture.Run("click StackSelectionScreen/Completed", "wait 1", "screen");
         Assert.Contains("\"#4\" [can press]", screen);
         Assert.DoesNotContain("\"#5\" [can press]", screen);
 
-        G.Run("click StackSelectionScreen/Completed", "click StackSelectionScreen/Back", "wait 1");
+        Fixture.Run("click StackSelectionScreen/Completed", "click StackSelectionScreen/Back", "wait 1");
         Category(1);
         Pick(11);
-        screen = G.Run("wait 1", "screen");
+        screen = Fixture.Run("wait 1", "screen");
         Assert.Contains("[WatchAdToUnlockScreen]", screen);
         Assert.Contains("Stack: \"#12\"", screen);
         Assert.Contains("[button] UnlockCategory", screen);
 
-        G.Run("click WatchAdToUnlockScreen/Close", "wait 1", "click StackSelectionScreen/Back", "wait 1");
+        Fixture.Run("click WatchAdToUnlockScreen/Close", "wait 1", "click StackSelectionScreen/Back", "wait 1");
         Category(0);
         Pick(2);
-        G.WaitReady();
+        Fixture.WaitReady();
         Assert.Equal(2, GameManager.Instance.CurrentStack);
     }
 
     static void Category(int index)
     {
-        G.ClickOn(ScreenManager.GetScreen<CategoryScreen>().GetComponentsInChildren<CategorySelector>().First(c => G.Field<int>(c, "index") == index));
-        G.Run("wait 1");
+        Fixture.ClickOn(ScreenManager.GetScreen<CategoryScreen>().GetComponentsInChildren<CategorySelector>().First(c => Fixture.Field<int>(c, "index") == index));
+        Fixture.Run("wait 1");
     }
 
     static void Pick(int stack)
     {
-        G.ClickOn(ScreenManager.GetScreen<StackSelectionScreen>().GetComponentsInChildren<StackPreviewElement>()
+        Fixture.ClickOn(ScreenManager.GetScreen<StackSelectionScreen>().GetComponentsInChildren<StackPreviewElement>()
             .First(s => s.StackId == stack && s.gameObject.activeInHierarchy));
     }
 
     [Fact]
-    public void Job13_Daily_TodaysStackSolvedCountsTheDay()
+    public void Daily_TodaysStackSolvedCountsTheDay()
     {
-        G.BootReturning();
-        string screen = G.Run("click MenuScreen/Daily", "wait 1", "screen");
+        Fixture.BootReturning();
+        string screen = Fixture.Run("click MenuScreen/Daily", "wait 1", "screen");
         Assert.Contains("[RankedScreen]", screen);
         Assert.Contains("CurrentStreak: \"0\"", screen);
         Assert.Contains("TotalCompleted: \"0\"", screen);
         Assert.Matches("HoursLeft: \"\\d+\"", screen);
 
-        G.Play("click RankedScreen/Play");
+        Fixture.Play("click RankedScreen/Play");
         Assert.Equal(RankedManager.Instance.GetDailyStack(), GameManager.Instance.CurrentStack);
         Assert.True(GameManager.Instance.IsDaily);
-        G.Win();
+        Fixture.Win();
         Assert.True(RankedManager.Instance.DailySolved);
         Assert.Equal(1, Stats[PlayerStatType.DailyChallengesCompleted]);
         Assert.Equal(1, Stats[PlayerStatType.DailyChallengesInARow]);
@@ -324,29 +324,29 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_Themes_ChosenOrRandomAppliesAndIsKept()
+    public void Themes_ChosenOrRandomAppliesAndIsKept()
     {
-        G.BootReturning();
-        string screen = G.Run("click MenuScreen/Themes", "wait 1", "click ThemeSelectorScreen/TileThemes", "wait 1", "screen");
+        Fixture.BootReturning();
+        string screen = Fixture.Run("click MenuScreen/Themes", "wait 1", "click ThemeSelectorScreen/TileThemes", "wait 1", "screen");
         Assert.Contains("[ThemesScreen]", screen);
         var selectors = ScreenManager.GetScreen<ThemesScreen>().GetComponentsInChildren<ThemeSelector>();
         Assert.Equal(ThemeManager.Instance.TileThemes.Length, selectors.Length);
 
-        G.ClickOn(selectors.First(s => G.Field<int>(s, "index") == 2));
+        Fixture.ClickOn(selectors.First(s => Fixture.Field<int>(s, "index") == 2));
         Assert.Equal(2, ThemeManager.Instance.TileThemeIndex);
         Assert.Equal(2, Save.SavedGame.Settings.TileTheme);
         Assert.Equal("tiles_jade", ThemeManager.Instance.CurrentTileTheme.TextureName);
 
-        G.Run("click ThemesScreen/Random");
+        Fixture.Run("click ThemesScreen/Random");
         Assert.NotEqual(2, ThemeManager.Instance.TileThemeIndex);
         Assert.Equal(ThemeManager.Instance.TileThemeIndex, Save.SavedGame.Settings.TileTheme);
     }
 
     [Fact]
-    public void Job15_Settings_VolumesTogglesLanguageTermsAndRestore()
+    public void Settings_VolumesTogglesLanguageTermsAndRestore()
     {
-        G.BootReturning();
-        G.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/SFXVolume 3", "slide SettingsScreen/Sensitivity 8",
+        Fixture.BootReturning();
+        Fixture.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/SFXVolume 3", "slide SettingsScreen/Sensitivity 8",
             "click SettingsScreen/Highlight", "click SettingsScreen/PointerSnap");
         var settings = Save.SavedGame.Settings;
         Assert.Equal(0.3f, settings.SFXVolume, 3);
@@ -354,20 +354,20 @@ public class JobTests
         Assert.False(settings.Highlight);
         Assert.True(settings.SnapPointerToSelection);
 
-        G.Run("click SettingsScreen/German", "click SettingsScreen/RestorePurchases", "wait 0.5");
+        Fixture.Run("click SettingsScreen/German", "click SettingsScreen/RestorePurchases", "wait 0.5");
         Assert.Equal(Language.German, Save.SavedGame.Settings.Language);
-        Assert.Contains("Der Kauf konnte nicht abgeschlossen werden.", G.Screen());
+        Assert.Contains("Der Kauf konnte nicht abgeschlossen werden.", Fixture.Screen());
 
-        G.Run("click DialogPopupScreen/Confirm", "wait 0.5", "click SettingsScreen/Terms", "wait 0.5", "click TermsPopupScreen/Accept", "wait 0.5");
+        Fixture.Run("click DialogPopupScreen/Confirm", "wait 0.5", "click SettingsScreen/Terms", "wait 0.5", "click TermsPopupScreen/Accept", "wait 0.5");
         Assert.True(Save.SavedGame.AnalyticsEnabled);
-        Assert.Contains("[MenuScreen]", G.Run("click SettingsScreen/Ok", "wait 1", "screen"));
+        Assert.Contains("[MenuScreen]", Fixture.Run("click SettingsScreen/Ok", "wait 1", "screen"));
     }
 
     [Fact]
-    public void Job16_Achievements_ListedWithProgress_CompletedInPlayRewarded()
+    public void Achievements_ListedWithProgress_CompletedInPlayRewarded()
     {
-        G.BootReturning();
-        string screen = G.Run("click MenuScreen/Achievements", "wait 1", "screen");
+        Fixture.BootReturning();
+        string screen = Fixture.Run("click MenuScreen/Achievements", "wait 1", "screen");
         Assert.Contains("[AchievementsScreen]", screen);
         Assert.Contains("Description: \"Solve 1 stacks\"", screen);
         Assert.Contains("Progress: \"1/10\"", screen);
@@ -378,9 +378,9 @@ public class JobTests
         var played = AchievementManager.Instance.Achievements.First(a => a.StatType == PlayerStatType.TotalTimesPlayed);
         Stats.SetValue(PlayerStatType.TotalTimesPlayed, played.TargetValues[0] - 1);
         int exp = Stats[PlayerStatType.Experience];
-        G.Run("click AchievementsScreen/Back", "wait 1");
-        G.Play();
-        G.RemovePair();
+        Fixture.Run("click AchievementsScreen/Back", "wait 1");
+        Fixture.Play();
+        Fixture.RemovePair();
         Assert.Equal(0, played.Achieved);
         var queue = AchievementManager.Instance.CompletedQueue;
         Assert.Contains(played, queue);
@@ -388,13 +388,13 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_Experience_RewardsForTheWinShownOnTheMenu()
+    public void Experience_RewardsForTheWinShownOnTheMenu()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         int completed = AchievementManager.Instance.Achievements.Sum(a => a.Achieved + 1);
         int start = Stats[PlayerStatType.Experience];
-        G.Play();
-        G.Win();
+        Fixture.Play();
+        Fixture.Win();
         var pm = ProgressionManager.Instance;
         int achievements = AchievementManager.Instance.Achievements.Sum(a => a.Achieved + 1) - completed;
         int expected = start + pm.GetRewardValue(RewardType.SolveStack) + pm.GetRewardValue(RewardType.FirstSolve)
@@ -402,65 +402,65 @@ public class JobTests
             + (GameManager.Instance.IsDaily ? pm.GetRewardValue(RewardType.Challenge) : 0);
         Assert.Equal(expected, Stats[PlayerStatType.Experience]);
 
-        string screen = G.Run("click VictoryScreen/MainMenu", "wait 1", "screen");
+        string screen = Fixture.Run("click VictoryScreen/MainMenu", "wait 1", "screen");
         Assert.Contains("[MenuScreen]", screen);
         Assert.Contains("Experience: \"" + expected + "\"", screen);
         Assert.Contains("Level: \"" + (expected / pm.ExpPerlevel + 1) + "\"", screen);
     }
 
     [Fact]
-    public void Job18_Purchases_UnpaidUnlocksNothing_ApprovedUnlocksWhatWasBought()
+    public void Purchases_UnpaidUnlocksNothing_ApprovedUnlocksWhatWasBought()
     {
-        G.BootReturning();
-        string screen = G.Run("click MenuScreen/Stacks", "wait 1", "click CategoryScreen/UnlockAll", "wait 1", "screen");
+        Fixture.BootReturning();
+        string screen = Fixture.Run("click MenuScreen/Stacks", "wait 1", "click CategoryScreen/UnlockAll", "wait 1", "screen");
         Assert.Contains("[IAPCatalogueScreen]", screen);
         Assert.Equal(2, screen.Split("Price: \"1.99 USD\"").Length - 1);
 
-        screen = G.Run("click IAPCatalogueScreen/UnlockAll", "wait 1", "screen");
+        screen = Fixture.Run("click IAPCatalogueScreen/UnlockAll", "wait 1", "screen");
         Assert.Contains("Content: \"The purchase could not be completed.\"", screen);
         Assert.False(Save.SavedGame.UnlockedAll);
-        Assert.False(G.Stats(11).Unlocked);
+        Assert.False(Fixture.Stats(11).Unlocked);
 
         UnityPurchasing.ApproveNextPurchase = true;
-        screen = G.Run("click DialogPopupScreen/Confirm", "wait 1", "click CategoryScreen/UnlockAll", "wait 1",
+        screen = Fixture.Run("click DialogPopupScreen/Confirm", "wait 1", "click CategoryScreen/UnlockAll", "wait 1",
             "click IAPCatalogueScreen/RemoveAds", "wait 1", "screen");
         Assert.Contains("Content: \"Thank you for your purchase!\"", screen);
         Assert.True(Save.SavedGame.AdsDisabled);
         Assert.False(Save.SavedGame.UnlockedAll);
-        Assert.False(G.Stats(11).Unlocked);
+        Assert.False(Fixture.Stats(11).Unlocked);
     }
 
     [Fact]
-    public void Job19_Ads_AutomaticAfterTheSetGames_RewardedUnlocks_RemovedStops()
+    public void Ads_AutomaticAfterTheSetGames_RewardedUnlocks_RemovedStops()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         int first = GameManager.Instance.SocialSettings.StacksStartedBeforeFirstAd;
         Save.SavedGame.RawGameStartedCount = first;
-        string printed = G.Run("click MenuScreen/QuickPlay", "wait 1");
+        string printed = Fixture.Run("click MenuScreen/QuickPlay", "wait 1");
         Assert.Contains("Trying to show an ad", printed);
         Assert.Equal(first, Save.SavedGame.LastAdGameCount);
-        G.WaitReady();
+        Fixture.WaitReady();
         Assert.Equal(first + 1, Save.SavedGame.RawGameStartedCount);
 
         var unlock = ScreenManager.GetScreen<WatchAdToUnlockScreen>();
         unlock.SetStackToUnlock(30);
         unlock.Show();
-        string screen = G.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
-        Assert.True(G.Stats(30).Unlocked);
+        string screen = Fixture.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
+        Assert.True(Fixture.Stats(30).Unlocked);
         Assert.Contains("[ContentUnlockedScreen]", screen);
 
         Advertisement.NextResult = ShowResult.Skipped;
         unlock.SetStackToUnlock(31);
         unlock.Show();
-        screen = G.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
-        Assert.False(G.Stats(31).Unlocked);
+        screen = Fixture.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
+        Assert.False(Fixture.Stats(31).Unlocked);
         Assert.Contains("The video could not be shown.", screen);
 
-        G.Run("click DialogPopupScreen/Confirm", "wait 0.5");
+        Fixture.Run("click DialogPopupScreen/Confirm", "wait 0.5");
         Advertisement.Placement = PlacementState.NotAvailable;
         unlock.Show();
-        screen = G.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
-        Assert.False(G.Stats(31).Unlocked);
+        screen = Fixture.Run("wait 0.5", "click WatchAdToUnlockScreen/WatchAd", "wait 1", "screen");
+        Assert.False(Fixture.Stats(31).Unlocked);
         Assert.Contains("The video could not be shown.", screen);
         Assert.DoesNotContain("[ProcessingScreen]", screen);
         Advertisement.Placement = PlacementState.Ready;
@@ -468,7 +468,7 @@ public class JobTests
         Save.RemoveAds();
         Save.SavedGame.RawGameStartedCount = first + 10;
         int lastAd = Save.SavedGame.LastAdGameCount;
-        printed = G.Run("click DialogPopupScreen/Confirm", "wait 0.5", "key Escape", "wait 0.5", "click PauseScreen/MainMenu", "wait 1",
+        printed = Fixture.Run("click DialogPopupScreen/Confirm", "wait 0.5", "key Escape", "wait 0.5", "click PauseScreen/MainMenu", "wait 1",
             "click MenuScreen/QuickPlay", "wait 1");
         Assert.DoesNotContain("Trying to show an ad", printed);
         Assert.Equal(lastAd, Save.SavedGame.LastAdGameCount);
@@ -476,155 +476,155 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_Leaderboards_ScoresAfterAWinRankAndBoards()
+    public void Leaderboards_ScoresAfterAWinRankAndBoards()
     {
-        G.BootReturning();
-        G.OnlyUnfinished(0);
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.OnlyUnfinished(0);
+        Fixture.Play();
         Assert.Equal(0, GameManager.Instance.CurrentStack);
-        G.Win();
-        string screen = G.Screen();
+        Fixture.Win();
+        string screen = Fixture.Screen();
         Assert.Contains("[VictoryScreen]", screen);
         Assert.Contains("Player: \"Player\"", screen);
 
-        string printed = G.Run("click Leaderboard/AllLeaderboards");
+        string printed = Fixture.Run("click Leaderboard/AllLeaderboards");
         Assert.Contains("lb_exp", printed);
         Assert.Contains("lb_daily_solved", printed);
         Assert.Contains("lb_stack_0", printed);
-        Assert.Contains(((long)(G.Stats(0).BestTime * 1000)).ToString(), printed);
+        Assert.Contains(((long)(Fixture.Stats(0).BestTime * 1000)).ToString(), printed);
 
-        screen = G.Run("click VictoryScreen/MainMenu", "wait 1", "screen");
+        screen = Fixture.Run("click VictoryScreen/MainMenu", "wait 1", "screen");
         Assert.Contains("RankValue: \"1\"", screen);
     }
 
     [Fact]
-    public void Job21_AppRater_AfterTheSetGames_LaterThenRate()
+    public void AppRater_AfterTheSetGames_LaterThenRate()
     {
-        G.BootReturning();
+        Fixture.BootReturning();
         int first = GameManager.Instance.SocialSettings.StacksStartedBeforeFirstRater;
         Stats.SetValue(PlayerStatType.TotalTimesPlayed, first - 1);
-        G.Play();
-        G.Win();
-        Assert.Contains("[AppRaterScreen]", G.Screen());
-        G.Run("click AppRaterScreen/Later", "wait 1");
+        Fixture.Play();
+        Fixture.Win();
+        Assert.Contains("[AppRaterScreen]", Fixture.Screen());
+        Fixture.Run("click AppRaterScreen/Later", "wait 1");
         Assert.Equal(first, Save.SavedGame.LastRaterGameCount);
         Assert.False(Save.SavedGame.DontAskForRater);
 
         GameManager.Instance.ShowAppRater();
-        string printed = G.Run("wait 0.5", "click AppRaterScreen/Rate", "wait 1");
+        string printed = Fixture.Run("wait 0.5", "click AppRaterScreen/Rate", "wait 1");
         Assert.Contains("market://details?id=" + Application.identifier, printed);
         Assert.True(Save.SavedGame.DontAskForRater);
-        Assert.DoesNotContain("[AppRaterScreen]", G.Screen());
+        Assert.DoesNotContain("[AppRaterScreen]", Fixture.Screen());
     }
 
     [Fact]
-    public void Job22_Demo_FiveGamesThenTheDemoScreenBlocks()
+    public void Demo_FiveGamesThenTheDemoScreenBlocks()
     {
-        G.BootReturning();
-        G.Field<GameSettings>(GameManager.Instance, "gameSettings").IsDemo = true;
-        string screen = G.Run("click MenuScreen/Settings", "wait 1", "click SettingsScreen/Ok", "wait 1", "screen");
+        Fixture.BootReturning();
+        Fixture.Field<GameSettings>(GameManager.Instance, "gameSettings").IsDemo = true;
+        string screen = Fixture.Run("click MenuScreen/Settings", "wait 1", "click SettingsScreen/Ok", "wait 1", "screen");
         Assert.Contains("DemoGamesLeft: \"Demo: 5 games left\"", screen);
 
         Stats.SetValue(PlayerStatType.TotalTimesPlayed, 4);
         Save.SavedGame.DontAskForRater = true;
-        G.Play();
-        G.Win();
+        Fixture.Play();
+        Fixture.Win();
         foreach (string button in new[] { "Replay", "NextStack" })
         {
-            screen = G.Run("click VictoryScreen/" + button, "wait 1", "screen");
+            screen = Fixture.Run("click VictoryScreen/" + button, "wait 1", "screen");
             Assert.Contains("[DemoScreen]", screen);
             Assert.Equal(GameManager.GameState.VICTORY, GameManager.Instance.CurrentGameState);
-            G.Run("click DemoScreen/Back", "wait 1");
+            Fixture.Run("click DemoScreen/Back", "wait 1");
         }
-        screen = G.Run("click VictoryScreen/MainMenu", "wait 2", "click MenuScreen/QuickPlay", "wait 1", "screen");
+        screen = Fixture.Run("click VictoryScreen/MainMenu", "wait 2", "click MenuScreen/QuickPlay", "wait 1", "screen");
         Assert.Contains("[DemoScreen]", screen);
         Assert.Contains("GamesLeft: \"0\"", screen);
         Assert.NotEqual(GameManager.GameState.INGAME, GameManager.Instance.CurrentGameState);
 
         foreach (string button in new[] { "Daily", "Achievements" })
         {
-            screen = G.Run("click DemoScreen/Back", "wait 1", "click MenuScreen/" + button, "wait 1", "screen");
+            screen = Fixture.Run("click DemoScreen/Back", "wait 1", "click MenuScreen/" + button, "wait 1", "screen");
             Assert.Contains("[DemoScreen]", screen);
             Assert.DoesNotContain("[RankedScreen]", screen);
             Assert.DoesNotContain("[AchievementsScreen]", screen);
         }
-        G.Run("click DemoScreen/Back", "wait 1", "click MenuScreen/Themes", "wait 1", "click ThemeSelectorScreen/TileThemes", "wait 1");
-        G.ClickOn(ScreenManager.GetScreen<ThemesScreen>().GetComponentsInChildren<ThemeSelector>().First(s => G.Field<int>(s, "index") == 1));
-        Assert.Contains("[DemoScreen]", G.Run("wait 1", "screen"));
+        Fixture.Run("click DemoScreen/Back", "wait 1", "click MenuScreen/Themes", "wait 1", "click ThemeSelectorScreen/TileThemes", "wait 1");
+        Fixture.ClickOn(ScreenManager.GetScreen<ThemesScreen>().GetComponentsInChildren<ThemeSelector>().First(s => Fixture.Field<int>(s, "index") == 1));
+        Assert.Contains("[DemoScreen]", Fixture.Run("wait 1", "screen"));
         Assert.Equal(0, ThemeManager.Instance.TileThemeIndex);
     }
 
     [Fact]
-    public void Job23_Camera_ZoomWithinLimitsPanAndRecenter()
+    public void Camera_ZoomWithinLimitsPanAndRecenter()
     {
-        G.BootReturning();
-        G.OnlyUnfinished(G.LargestOpenStack());
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.OnlyUnfinished(Fixture.LargestOpenStack());
+        Fixture.Play();
         var camera = CameraScript.Instance.MainCamera;
         var background = CameraScript.Instance.BackgroundCamera;
         float start = camera.orthographicSize, backgroundStart = background.orthographicSize;
-        G.Run("scroll 3", "frames 2");
+        Fixture.Run("scroll 3", "frames 2");
         Assert.True(camera.orthographicSize < start);
         Assert.InRange(background.orthographicSize, 0.1f, backgroundStart - 0.001f);
-        G.Run("scroll 200", "frames 2");
+        Fixture.Run("scroll 200", "frames 2");
         Assert.Equal(CameraScript.CAMERA_SIZE_MIN, camera.orthographicSize, 3);
 
-        G.Run("click HUDScreen/CameraMode", "click CameraControls/ZoomOut", "frames 2");
+        Fixture.Run("click HUDScreen/CameraMode", "click CameraControls/ZoomOut", "frames 2");
         Assert.True(camera.orthographicSize > CameraScript.CAMERA_SIZE_MIN);
         Vector3 before = camera.transform.position;
-        G.Run("drag 300 300 700 500", "frames 2");
+        Fixture.Run("drag 300 300 700 500", "frames 2");
         Assert.NotEqual(before, camera.transform.position);
 
-        G.Run("click CameraControls/Recenter", "wait 2");
+        Fixture.Run("click CameraControls/Recenter", "wait 2");
         Assert.InRange(camera.orthographicSize, CameraScript.CAMERA_SIZE_MIN, CameraScript.CAMERA_SIZE_MAX);
         Assert.All(Stack.Instance.Tiles, t =>
         {
-            var p = G.Pixel(t);
+            var p = Fixture.Pixel(t);
             Assert.True(p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height, "tile off screen at " + p);
         });
     }
 
     [Fact]
-    public void Job24_Save_SettingsStatsStackStatsUnlocksAndAchievementsSurviveAQuit()
+    public void Save_SettingsStatsStackStatsUnlocksAndAchievementsSurviveAQuit()
     {
-        G.BootReturning();
-        G.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/MusicVolume 4", "click SettingsScreen/Ok", "wait 1");
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Run("click MenuScreen/Settings", "wait 1", "slide SettingsScreen/MusicVolume 4", "click SettingsScreen/Ok", "wait 1");
+        Fixture.Play();
         int stack = GameManager.Instance.CurrentStack;
-        G.RemovePair();
-        G.Run("key Escape", "wait 0.5", "click PauseScreen/AddFavourite", "click PauseScreen/MainMenu", "wait 1");
+        Fixture.RemovePair();
+        Fixture.Run("key Escape", "wait 0.5", "click PauseScreen/AddFavourite", "click PauseScreen/MainMenu", "wait 1");
         Save.UnlockStack(300);
         var solver = AchievementManager.Instance.Achievements.First(a => a.StatType == PlayerStatType.TotalSolvedStacks);
         Assert.Equal(0, solver.Achieved);
 
-        G.Restart();
+        Fixture.Restart();
         Assert.Equal(0.4f, Save.SavedGame.Settings.BGMVolume, 3);
         Assert.Equal(1, Stats[PlayerStatType.PairsRemoved]);
         Assert.Equal(1, Stats[PlayerStatType.TotalTimesPlayed]);
-        Assert.Equal(1, G.Stats(stack).TimesPlayed);
-        Assert.True(G.Stats(stack).Favourite);
-        Assert.True(G.Stats(300).Unlocked);
-        Assert.False(G.Stats(301).Unlocked);
+        Assert.Equal(1, Fixture.Stats(stack).TimesPlayed);
+        Assert.True(Fixture.Stats(stack).Favourite);
+        Assert.True(Fixture.Stats(300).Unlocked);
+        Assert.False(Fixture.Stats(301).Unlocked);
         Assert.Equal(0, AchievementManager.Instance.Achievements.First(a => a.StatType == PlayerStatType.TotalSolvedStacks).Achieved);
     }
 
     [Fact]
-    public void Job25_Quit_WritesTheGameInProgressAndTheSave()
+    public void Quit_WritesTheGameInProgressAndTheSave()
     {
-        G.BootReturning();
-        G.Play();
+        Fixture.BootReturning();
+        Fixture.Play();
         int stack = GameManager.Instance.CurrentStack;
-        G.RemovePair();
-        G.Run("quit");
+        Fixture.RemovePair();
+        Fixture.Run("quit");
         Assert.True(Engine.QuitRequested);
-        G.Boot(G.Folder);
+        Fixture.Boot(Fixture.Folder);
         Assert.True(Save.CanContinueLastGame);
         Assert.Equal(stack, Save.SavedStack.StackID);
         Assert.Equal(2, Save.SavedStack.RemovedTiles.Count);
         Assert.Equal(1, Stats[PlayerStatType.PairsRemoved]);
 
         Assert.False(Engine.QuitRequested);
-        G.Run("click MenuScreen/Exit");
+        Fixture.Run("click MenuScreen/Exit");
         Assert.True(Engine.QuitRequested);
     }
 }
